@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework;
+using CircuitGame.HelperRoutines;
+
+namespace CircuitGame
+{
+}

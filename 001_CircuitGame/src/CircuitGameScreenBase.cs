@@ -1,0 +1,14 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using CircuitGame;
+using CircuitGame.GameScreens;
+using CircuitGame.HelperRoutines;
+using CircuitGame.CGPlayerProfile;
+using CircuitGame.CGInterfaces;
+using CircuitGame.CGInput;
+using CircuitGame.Audio;
+
+namespace CircuitGame
+{
+}

@@ -1,0 +1,8 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using CircuitGame;
+using Circuitgame;
+
+namespace CircuitGame
+{
+}

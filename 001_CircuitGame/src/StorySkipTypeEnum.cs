@@ -1,0 +1,10 @@
+namespace CircuitGame
+{
+    /// <summary>
+    /// ConfirmOrSkip is 0, so a default value counts as a skip.
+    /// </summary>
+    public enum StorySkipTypeEnum
+    {
+        ConfirmOrSkip, Cancel
+    }
+}

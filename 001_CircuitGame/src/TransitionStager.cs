@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using CircuitGame.Sprites;
+using CircuitGame.HelperRoutines;
+using CircuitGame.CGInterfaces;
+
+namespace CircuitGame
+{
+}

@@ -1,0 +1,5 @@
+using CircuitGame.HelperRoutines;
+
+namespace CircuitGame
+{
+}
