@@ -6,8 +6,6 @@ using CircuitGame;
 using CircuitGame.CGInterfaces;
 using CircuitGame.GameScreens;
 using CircuitGame.HelperRoutines;
-using CircuitGame.CGDebugging;
-using CircuitGame.GlobalDataManager;
 
 namespace CircuitGame
 {

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using System.Xml.Serialization;
 
-using CircuitGame.HelperRoutines.DrawingRoutines;
 
 namespace CircuitGame
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using CircuitGame.CGInput;
 using Microsoft.Xna.Framework.Input;
 
 namespace CircuitGame

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using CircuitGame.GlobalDataManager;
 using CircuitGame.HelperRoutines;
 using CircuitGame.CGInterfaces;
 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using CircuitGame.GameScreens;
 using Microsoft.Xna.Framework.Graphics;
-using CircuitGame.Audio;
 
 namespace CircuitGame
 {

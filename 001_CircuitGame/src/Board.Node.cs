@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using CircuitGame.HelperRoutines;
 using Microsoft.Xna.Framework.Input;
 using AVNT.Infections;
-using CircuitGame.GameMainScreens.Boards;
 
 
 namespace CircuitGame

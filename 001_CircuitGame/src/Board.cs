@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using CircuitGame.GameStateData;
 using CircuitGame.HelperRoutines;
 using QuabeTo;
-using CircuitGame.GameStateData.DiscoveryClassUtility;
 
 namespace CircuitGame
 {

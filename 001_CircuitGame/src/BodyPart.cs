@@ -5,11 +5,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using CircuitGame.Sprites;
 using CircuitGame.HelperRoutines;
-using CircuitGame.CGLogin;
 using CircuitGame.GameScreens;
-using CircuitGame.GameScreens.Billboard_Screens;
 #endregion
 
 namespace CircuitGame

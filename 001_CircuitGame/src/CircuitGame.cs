@@ -7,15 +7,14 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using CircuitGame.GameStateData;
 using Microsoft.Xna.Framework.GamerServices;
-using CircuitGame.CommonScreens;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.HelperRoutines;
 using System.IO;
 using Microsoft.Xna.Framework.Content;
-using CircuitGame.GameStateData.EliminationQueue.GridData;
-using CircuitGame.ScreenManagment.ControllerObject;
-using CircuitGame.HelperRoutines.CommonScreenLoads;
-using CircuitGame.GameStateData.SteamHost;
+using CircuitGame.ScreenManagment;
+using static CircuitGame.ScreenManagment.ControllerObject;
+using Microsoft.Xna.Framework.Input;
+using static CircuitGame.HelperRoutines.CommonScreenLoads;
 namespace CircuitGame
 {
 	/// <summary>

@@ -4,10 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using CircuitGame;
 using CircuitGame.GameScreens;
 using CircuitGame.HelperRoutines;
-using CircuitGame.CGPlayerProfile;
 using CircuitGame.CGInterfaces;
-using CircuitGame.CGInput;
-using CircuitGame.Audio;
 
 namespace CircuitGame
 {

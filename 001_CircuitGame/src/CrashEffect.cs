@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using CircuitGame.HelperRoutines.CommonGraphicRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonGraphicRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame
 {

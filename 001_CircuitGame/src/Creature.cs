@@ -10,8 +10,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using CircuitGame.HelperRoutines;
 using System.Collections.Generic;
-using CircuitGame.HelperRoutines.CommonScreenLoads;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonScreenLoads;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame
 {

@@ -10,10 +10,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using XboxChatInteractionLibrary;
-using CircuitGameMenus.CommonMenus;
-using CircuitGameMenus;
 using CircuitGame.HelperRoutines;
-using CircuitGame.Players;
+using static CircuitGame.Players;
 
 namespace CircuitGame
 {

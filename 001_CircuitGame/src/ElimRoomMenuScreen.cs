@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Media;
 
 using AVNTNetworking;
 
-using CircuitGameCommon;
 
 using CircuitGame.HelperRoutines;
 

@@ -12,15 +12,11 @@ using QuabeTo;
 using CircuitGame.OtherScreens;
 using CircuitGame;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.OtherScreens.CampaignItemDrops;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.CGInterfaces;
 using CircuitGame.Transitions;
 using System.Collections;
 using System.Globalization;
-using QuabeTo.DataManagement;
-using TupleList;
-using CircuitGame.EventArgs;
 
 #endregion
 
@@ -671,7 +667,7 @@ namespace CircuitGame
         protected virtual void UpdateClock(GameTime gameTime)
         {
             // In puzzle scope the clock keeps updating even when the screen is not active.
-            if (IsScreenActive || preState || GlobalSettings.currentGameScope == CircuitGame.GameScope.Puzzle)
+            if (IsScreenActive || preState || GlobalSettings.currentGameScope == global::CircuitGame.GameScope.Puzzle)
             {
                 if (roundClock != null)
                 {

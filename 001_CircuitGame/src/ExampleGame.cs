@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using GraphicObjects;
 using AVNTSteamWrapper;
 
 using System.IO;

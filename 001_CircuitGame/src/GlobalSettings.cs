@@ -14,10 +14,7 @@ using System;
 using System.Collections.Generic;
 using QuabeTo;
 using Microsoft.Xna.Framework;
-using QuabeTo.Achievements;
-using QuabeTo.Roles;
 using Microsoft.Xna.Framework.Content;
-using QuabeTo.Serializing;
 
 #endregion
 namespace CircuitGame

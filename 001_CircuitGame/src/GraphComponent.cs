@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using CircuitGame.Players;
-using CircuitGame.Debug;
+using static CircuitGame.Players;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonEnums;
 
 namespace CircuitGame
 {

@@ -6,9 +6,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
-using CircuitGame.HelperRoutines.CommonGraphicRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.HelperRoutines.CommonConstantsRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonGraphicRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame
 {

@@ -11,8 +11,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 using CircuitGame.ScreenManagment;
-using CircuitGame.ScreenManagment.Screens;
-using CircuitGame.Screens;
 
 #endregion
 

@@ -1,25 +1,9 @@
 using System;
 using System.Collections.Generic;
 using CircuitGame.GameStateData;
-using CircuitGame.GameStateData.Game;
-using CircuitGame.GameStateData.Story;
-using CircuitGame.GameStateData.Story.StoryObject;
-using CircuitGame.GameStateData.Story.StoryObject.Overlay;
-using CircuitGame.GameStateData.Story.StoryObject.StorySplash;
-using CircuitGame.GameStateData.Story.StoryObject.StoryVideo;
-using CircuitGame.GameStateData.Story.Text;
-using CircuitGame.GameStateData.Tutorial;
-using CircuitGame.GameStateData.Version_Checker;
-using CircuitGame.GameScreens.BackgroundScreens;
 using CircuitGame.GameScreens.BillboardScreens;
-using CircuitGame.GameScreens.MenuScreens;
-using CircuitGame.GameScreens.RoomGameScreens;
-using CircuitGame.GameStateData.Space_Wars_Mode;
-using CircuitGame.GameScreens.GameTypeScreens;
-using CircuitGame.GameScreens.MenuScreens.CAMPAIGN;
 using CircuitGame.OtherScreens;
 using CircuitGame.HelperRoutines;
-using CircuitGame.GameScreens.MenuScreens.Elimination;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -149,7 +133,7 @@ namespace CircuitGame
         }
         private void ConfirmQuitMessageBoxAccepted()
         {
-            CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
+            global::CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
         }
         private void ContinueMenuEntrySelected()
         {
@@ -229,13 +213,13 @@ namespace CircuitGame
                         break;
                     case StorySequencePost.MainMenu:
                         ExitScreen();
-                        CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
+                        global::CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
                         billboardLoadCalled = true;
                         break;
                     case StorySequencePost.TerritoryTutorial:
                         // This screen is removed before the versus launch adds its own screens.
                         this.ScreenManager.RemoveScreen(this);
-                        CircuitGame.OtherScreens.GameModeLaunchScreen.LaunchVersus();
+                        global::CircuitGame.OtherScreens.GameModeLaunchScreen.LaunchVersus();
 
                         break;
                 }
@@ -770,7 +754,7 @@ namespace CircuitGame
                                 storyVideoElement.Stop();
                             }
                             ScreenManager.RemoveScreen(this);
-                            CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
+                            global::CircuitGame.HelperRoutines.CommonScreenLoads.LoadMainMenu(ScreenManager);
                         }
                         else        // treat cancel as confirm skip current...mimic code
                         {

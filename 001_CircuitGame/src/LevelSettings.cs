@@ -1,7 +1,4 @@
 using CircuitGame;
-using CircuitGame.LocalProfiles;
-using CircuitGame.CGLogin;
-using CircuitGame.CGPreferences;
 using CircuitGame.HelperRoutines;
 
 namespace CircuitGame

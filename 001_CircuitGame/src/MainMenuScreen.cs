@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using CircuitGame.Debug;
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonEnums;
-using CircuitGame.Network.ECLE_Data;
-using CircuitGame.Players;
+using static CircuitGame.Players;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame
 {

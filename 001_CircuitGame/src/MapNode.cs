@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using CircuitGame.CGInterfaces;
-using CircuitGame.Animations;
 using CircuitGame.HelperRoutines;
 
 namespace CircuitGame

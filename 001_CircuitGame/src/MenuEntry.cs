@@ -384,7 +384,7 @@ namespace CircuitGame
                         // the right otherwise.
                         position.X = screen.col1Position;
 
-                        if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                        if (screen.ScreenState == ScreenState.TransitionOn)
                         {
                             position.X -= screen.transitionOffset * 256;
                         }
@@ -400,7 +400,7 @@ namespace CircuitGame
 
                         position.X = screen.col2Position;
 
-                        if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                        if (screen.ScreenState == ScreenState.TransitionOn)
                         {
                             position.X -= screen.transitionOffset * 256;
                         }
@@ -418,7 +418,7 @@ namespace CircuitGame
                         {
                             position.X = screen.col3Position;
 
-                            if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                            if (screen.ScreenState == ScreenState.TransitionOn)
                             {
                                 position.X -= screen.transitionOffset * 256;
                             }
@@ -432,7 +432,7 @@ namespace CircuitGame
 
                             position.X = screen.col4Position;
 
-                            if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                            if (screen.ScreenState == ScreenState.TransitionOn)
                             {
                                 position.X -= screen.transitionOffset * 256;
                             }
@@ -450,7 +450,7 @@ namespace CircuitGame
                     case MenuScreen.MenuLayoutEnum.ImageTable:
                         position.X = screen.col1Position;
 
-                        if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                        if (screen.ScreenState == ScreenState.TransitionOn)
                         {
                             position.X -= screen.transitionOffset * 256;
                         }
@@ -489,7 +489,7 @@ namespace CircuitGame
 
                         position.X = screen.col2Position;
 
-                        if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                        if (screen.ScreenState == ScreenState.TransitionOn)
                         {
                             position.X -= screen.transitionOffset * 256;
                         }
@@ -506,7 +506,7 @@ namespace CircuitGame
                     case MenuScreen.MenuLayoutEnum.ListWithImageBox:
                         position.X = screen.col1Position;
 
-                        if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                        if (screen.ScreenState == ScreenState.TransitionOn)
                         {
                             position.X -= screen.transitionOffset * 256;
                         }
@@ -537,7 +537,7 @@ namespace CircuitGame
 
                             position.X = screen.col2Position;
 
-                            if (screen.ScreenState == GameScreens.ScreenState.TransitionOn)
+                            if (screen.ScreenState == ScreenState.TransitionOn)
                             {
                                 position.X -= screen.transitionOffset * 256;
                             }

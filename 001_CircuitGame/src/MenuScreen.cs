@@ -225,13 +225,13 @@ namespace CircuitGame
             // all menu screens will use these graphics
             if (sideBar == null)
             {
-                sideBar = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("menus/menu_bar");
-                imageBorder = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/videos/video_frame");
-                hlBarDefault = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/menu_highlight_default");
-                hlBarMainMenu = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/main/menu_highlight_main");
-                hlBarExtrasVideo = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/videos/menu_highlight_videos");
-                buttonBarMainMenuBackground = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/main/button_bar_main_menu");
-                buttonBarBackground = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/button_bar");
+                sideBar = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("menus/menu_bar");
+                imageBorder = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/videos/video_frame");
+                hlBarDefault = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/menu_highlight_default");
+                hlBarMainMenu = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/main/menu_highlight_main");
+                hlBarExtrasVideo = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/videos/menu_highlight_videos");
+                buttonBarMainMenuBackground = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/main/button_bar_main_menu");
+                buttonBarBackground = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetTexture("Menus/button_bar");
             }
             // Positions are reset before base.LoadContent, so any offsets a subclass applies in
             // its own Refresh start from the base values.

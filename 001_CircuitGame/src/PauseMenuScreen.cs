@@ -6,8 +6,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.HelperRoutines.CommonLanguageRoutes;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.GameScreens;
 using CircuitGame.GameScreens.BillboardScreens;
 

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GlobalSettings;
+using static CircuitGame.GlobalSettings;
 
 namespace CircuitGame
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using QuabeTo;
 using CircuitGame.HelperRoutines;
 using CircuitGame.GameStateData;
-using CircuitGame.Puzzle.Cells;
 using BackgroundAssetLoader = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader;
 using GL = Microsoft.Xna.Framework.Graphics.GraphicsDevice;
 

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.OtherScreens;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GlobalSettings;
+using static CircuitGame.GlobalSettings;
 
 namespace CircuitGame
 {

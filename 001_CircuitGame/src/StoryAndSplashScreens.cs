@@ -10,9 +10,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using CircuitGame.GameStateData;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.Diagnostics;
-using CircuitGame.SVP;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame
 {

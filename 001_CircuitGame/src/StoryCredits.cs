@@ -11,7 +11,7 @@ namespace CircuitGame
     {
         private bool done = false;
 
-        private CircuitGame.OtherScreens.CreditsScreen creditsScreen = null;
+        private global::CircuitGame.OtherScreens.CreditsScreen creditsScreen = null;
 
         public StoryCredits()
         {
@@ -22,9 +22,9 @@ namespace CircuitGame
             // indicate that the credits were seen once
             DataManagement.SetGameOption("creditsShown", true);
 
-            CircuitGame.HelperRoutines.CommonScreenLoads.HideBackgroundScreen();
+            global::CircuitGame.HelperRoutines.CommonScreenLoads.HideBackgroundScreen();
 
-            this.creditsScreen = new CircuitGame.OtherScreens.CreditsScreen(true);
+            this.creditsScreen = new global::CircuitGame.OtherScreens.CreditsScreen(true);
             this.creditsScreen.DoneEvent += new EventHandler(this.creditsScreen_DoneEvent);
             ScreenManager.GetInstance().AddScreen(this.creditsScreen, Microsoft.Xna.Framework.PlayerIndex.One);
 

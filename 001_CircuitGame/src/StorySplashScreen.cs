@@ -64,7 +64,7 @@ namespace CircuitGame
                 {
                     // The texture is loaded from the path only when none was passed in, and only
                     // once.
-                    this.backgroundTexture = CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetOrLoadTexture(this.backgroundImagePath);
+                    this.backgroundTexture = global::CircuitGame.HelperRoutines.CommonFileRoutines.BackgroundAssetLoader.GetOrLoadTexture(this.backgroundImagePath);
                 }
             }
             base.Start();
@@ -291,7 +291,7 @@ namespace CircuitGame
             // Otherwise the next item's background is shown and that item is started.
             if (currentStoryIndex >= (loadItemList.Count() - 1))
             {
-                CircuitGame.GlobalSettings.gameStartupComplete = true;
+                global::CircuitGame.GlobalSettings.gameStartupComplete = true;
                 this.isDone = true;
             }
             else

@@ -72,7 +72,7 @@ namespace CircuitGame
                     }
                     // The colour is premultiplied because XNA 4 sprite batches blend premultiplied
                     // alpha by default.
-                    newColor = CircuitGame.HelperRoutines.CommonGraphicRoutines.PreMultiplyAlpha(newColor);
+                    newColor = global::CircuitGame.HelperRoutines.CommonGraphicRoutines.PreMultiplyAlpha(newColor);
                     spriteBatch.Draw(this.backgroundImage, backgroundPosition, newColor);
                 }
             }

@@ -12,7 +12,7 @@ using QuabeTo;
 using CircuitGame.OtherScreens;
 using CircuitGame.GameStateData;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 #endregion
 
@@ -175,8 +175,8 @@ namespace CircuitGame
         }
 
         
-        private CircuitGame.OtherScreens.RoleTypes _RoleAward;
-        public CircuitGame.OtherScreens.RoleTypes RoleAward
+        private global::CircuitGame.OtherScreens.RoleTypes _RoleAward;
+        public global::CircuitGame.OtherScreens.RoleTypes RoleAward
         {
             get { return _RoleAward; }
             set
@@ -698,7 +698,7 @@ namespace CircuitGame
 
         public void CalculateRoleAwarded()
         {
-            CalculateRoleAwarded(false, CircuitGame.OtherScreens.RoleTypes.RoleNone);
+            CalculateRoleAwarded(false, global::CircuitGame.OtherScreens.RoleTypes.RoleNone);
         }
 
         /// <summary>
@@ -706,7 +706,7 @@ namespace CircuitGame
         /// calculate the role the player deserves based on his accomplishments during the game.
         /// The role with the highest relative score is awarded; a tied role can be skipped.
         /// </summary>
-        public void CalculateRoleAwarded(bool tie, CircuitGame.OtherScreens.RoleTypes tiedRole)
+        public void CalculateRoleAwarded(bool tie, global::CircuitGame.OtherScreens.RoleTypes tiedRole)
         {
             if (GlobalSettings.gameMode == GameMode.Territory)
             {
@@ -747,7 +747,7 @@ namespace CircuitGame
             // for GloryHound before the loop.
             if (RoleAccList[(int)RoleTypes.Territory_GloryHound].Count > 0)
             {
-                RoleAward = CircuitGame.OtherScreens.RoleTypes.Territory_GloryHound;
+                RoleAward = global::CircuitGame.OtherScreens.RoleTypes.Territory_GloryHound;
                 RoleAccList[(int)RoleTypes.Territory_GloryHound].IsQualified();
                 RoleAccList[(int)RoleTypes.Territory_GloryHound].CalculateRoleScore();
             }

@@ -4,12 +4,8 @@ using Microsoft.Xna.Framework.Storage;
 using CircuitGame.HelperRoutines;
 using CircuitGame.GameScreens;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GameStateData.DataTypes.CustomRectangles;
-using CircuitGame.GameStateData.DataTypes;
-using CircuitGame.StorySequence;
+using static CircuitGame.StorySequence;
 using CircuitGame.GameStateData;
-using CircuitGame.CGInput;
-using CircuitGame.CGInput.Handlers;
 
 namespace CircuitGame
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Storage;
 using CircuitGame.HelperRoutines;
 using CircuitGame.GameScreens;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GameStateData.DataTypes.CustomRectangles;
 
 namespace CircuitGame
 {

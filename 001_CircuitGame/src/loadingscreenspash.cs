@@ -4,9 +4,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.OtherScreens;
-using CircuitGame.GameScreens.SoundRoutines;
 using CircuitGame.GameStateData;
 
 namespace CircuitGame

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using BRAVITROSteamWrapper;
-using QuabeTo.DataManagement;
 using System.Collections.Generic;
 
 namespace CircuitGame.GameStateData

@@ -8,19 +8,16 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 
-using CircuitGame.InputRoutines;
 
 using CircuitGame.GameScreens;
 using CircuitGame.GameScreens.BillboardScreens;
-using CircuitGame.GameScreens.GamePlayScreens;
 
 using CircuitGame.OtherScreens;
 
-using CircuitGame.EliminationGameModes;
 
-using CircuitGame.GameData.GameDataProxies;
 
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 using BRAVITROSteamWrapper;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CircuitGame.GlobalSettings;
+using static CircuitGame.GlobalSettings;
 using CircuitGame.CGInterfaces;
 using AVNTSteamWrapper;
 
@@ -33,7 +33,7 @@ namespace CircuitGame.GameStateData
         /// </summary>
         public static void Initalize()
         {
-            switch (GlobalSettings.GlobalSettings.gameHostType)
+            switch (GlobalSettings.gameHostType)
             {
                 case GameHostTypeEnum.Steam:
                     {

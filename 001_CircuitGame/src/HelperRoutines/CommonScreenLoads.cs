@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using CircuitGame.GameScreens.BillboardScreens;
-using CircuitGame.GameScreens.MapScreen;
 using CircuitGame.GameStateData;
-using CircuitGame.HelperRoutines.AppSettings;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework;
-using CircuitGame.GameScreens.MapScreen.Areas;
-using CircuitGame.SDSerialization;
 
 namespace CircuitGame.HelperRoutines
 {

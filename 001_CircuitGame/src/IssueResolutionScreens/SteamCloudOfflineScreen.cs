@@ -156,7 +156,7 @@ namespace CircuitGame.IssueResolutionScreens
         {
             // ScreenManager is assigned from the singleton here, before any position is computed,
             // because the header position needs its GraphicsDevice and menuFont24.
-            ScreenManager = CircuitGame.ScreenManager.GetInstance();
+            ScreenManager = global::CircuitGame.ScreenManager.GetInstance();
 
             // these have to be defaults because the main resolution can change to anything
             int targetX = 40;

@@ -160,7 +160,7 @@ namespace CircuitGame.IssueResolutionScreens
         {
             // ScreenManager must be set first because the layout below reads its viewport and
             // font.
-            ScreenManager = CircuitGame.ScreenManager.GetInstance();
+            ScreenManager = global::CircuitGame.ScreenManager.GetInstance();
 
             // These are fixed pixel offsets and are not scaled to the viewport. Only the header x
             // depends on the screen size. The right pane starts at 40 + 620 = 660.

@@ -1,5 +1,5 @@
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

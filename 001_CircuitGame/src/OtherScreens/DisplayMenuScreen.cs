@@ -10,8 +10,9 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.HelperRoutines.CommonGraphicRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonGraphicRoutines;
 
 namespace CircuitGame.OtherScreens
 {

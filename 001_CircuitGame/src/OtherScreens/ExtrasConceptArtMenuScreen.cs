@@ -1,6 +1,4 @@
 using CircuitGame.HelperRoutines;
-using CircuitGame.SharedH;
-using CircuitGame.SharedH.Containers;
 using CircuitGame.GameScreens.BillboardScreens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using CircuitGame.CGInterfaces;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

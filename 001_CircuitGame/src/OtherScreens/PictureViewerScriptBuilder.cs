@@ -6,9 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.StateManagement;
-using CircuitGameDataModel;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 
 namespace CircuitGame.OtherScreens {

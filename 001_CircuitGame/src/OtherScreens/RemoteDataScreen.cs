@@ -13,7 +13,6 @@ using System.Data.SqlClient;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using MySql.Data.MySqlClient;
-using CircuitGame.ContentLoading;
 using System.Diagnostics;
 #endregion
 

@@ -1,7 +1,7 @@
 namespace CircuitGame.OtherScreens
 {
     using System.Collections.Generic;
-    using CircuitGame.HelperRoutines.CommonFileRoutines;
+    using static global::CircuitGame.HelperRoutines.CommonFileRoutines;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Content;

@@ -8,11 +8,7 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Content;
 
-using ArchonScreenFramework;
 
-using HelperRoutines;
-using CommonTypes;
-using GameStateData;
 using CircuitGame.GameStateData;
 using CircuitGame.HelperRoutines;
 

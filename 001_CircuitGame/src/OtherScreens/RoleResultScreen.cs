@@ -3,14 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CircuitGame.Utilities;
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame;
 using CircuitGame.HelperRoutines;
-using CircuitGame.NetworkHandshakes;
-using CircuitGame.MenuScreens;
 using System.Collections.Generic;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame.OtherScreens
 {

@@ -2,10 +2,9 @@ using System.Windows;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CircuitGame.Utilities;
 using CircuitGame.GameScreens.BillboardScreens;
-using CircuitGame.MenuScreens;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame.OtherScreens
 {

@@ -54,7 +54,7 @@ namespace CircuitGame.OtherScreens
 
         public SaveSlotsScreen()
         {
-            HelperRoutines.StoredData.SetStorageDevice(false); //make sure this gets fired just in case this is the first time since the disk has been inserted.
+            StoredData.SetStorageDevice(false); //make sure this gets fired just in case this is the first time since the disk has been inserted.
 
             // A value of -1 means no slot was chosen earlier; otherwise the previous choice starts
             // highlighted.
@@ -96,7 +96,7 @@ namespace CircuitGame.OtherScreens
 
             Vector2 curPos = startPos;
 
-            slotInfo = HelperRoutines.StoredData.GetAllSlotInfo();
+            slotInfo = StoredData.GetAllSlotInfo();
 
             for (int count = 0; count < 3; count++)
             {
@@ -199,7 +199,7 @@ namespace CircuitGame.OtherScreens
                     // are rebuilt only if the delete succeeded.
                     confirmScreen.Accepted += (object sender, PlayerIndexEventArgs e) =>
                     {
-                        if(HelperRoutines.StoredData.DeleteSlotData(highlightedSlotIndex))
+                        if(StoredData.DeleteSlotData(highlightedSlotIndex))
                         {
                             RefreshSlotData();
                         }

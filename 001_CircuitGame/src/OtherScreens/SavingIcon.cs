@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.HelperRoutines.CommonGraphicRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonGraphicRoutines;
 
 namespace CircuitGame.OtherScreens
 {

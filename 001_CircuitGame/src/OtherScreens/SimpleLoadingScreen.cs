@@ -1,6 +1,5 @@
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.HelperRoutines;
-using CircuitGame.SharedH.GraphicTools;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

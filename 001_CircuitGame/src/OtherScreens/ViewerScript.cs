@@ -9,11 +9,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using CircuitGame.DebugTools;
-using CircuitGame.ExtensionMethods;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.StateManagement;
-using CircuitGameDataModel;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame.OtherScreens {
 	/// <summary>

@@ -5,10 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using PelveRix.HelperRoutines;
-using PelveRix.HelperRoutines.CommonFileRoutines;
 
-namespace PelveRix
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
+
+namespace CircuitGame
 {
     /// <summary>
     /// Popup screen that shows the domination image in the winning player's

@@ -6,18 +6,17 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using CircuitGame.GameScreens;
-using CircuitGame.HelperRoutines.CommonScreenLoads;
+using static CircuitGame.HelperRoutines.CommonScreenLoads;
 using CircuitGame.CGInterfaces;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework.Content;
 using CircuitGame.HelperRoutines;
 using Microsoft.Xna.Framework.Input;
 using System.Threading;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.GameStateData;
-using CircuitGame.GameScreens.LevelDescriptionScreens;
 using Microsoft.Xna.Framework.Media;
-using CircuitGame.HelperRoutines.CommonNetworkRoutines;
+using static CircuitGame.HelperRoutines.CommonNetworkRoutines;
 
 namespace CircuitGame.GameScreens.BillboardScreens
 {
@@ -56,11 +55,11 @@ namespace CircuitGame.GameScreens.BillboardScreens
 		/// </summary>
 		public static BillboardManager GetInstance(bool ResetToManagingBillboards, bool ReInstatiate, bool PlayWorldBGM)
 		{
-			HelperRoutines.CommonScreenLoads.GameAudio.StopCurrentBGM();
+			GameAudio.StopCurrentBGM();
 
 			if (PlayWorldBGM)
 			{
-				HelperRoutines.CommonScreenLoads.GameAudio.PlayWorldMapBGM();
+				GameAudio.PlayWorldMapBGM();
 			}
 
 			// A new or forced instance is marked so LoadContent builds everything again; otherwise
@@ -1051,7 +1050,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 				// campaign, saves, checks achievements and posts scores before handing control
 				// back to the map.
 				case ManagerStateEnum.WaitingOnGame:
-					HelperRoutines.CommonScreenLoads.GameAudio.StopCurrentBGM();
+					GameAudio.StopCurrentBGM();
 					areaMapData.playerAvatars[areaMapData.playerAvatars.ElementAt(0).Key].currentMapNode.RefreshNodeStateTextures();
 					areaMapData.playerAvatars[areaMapData.playerAvatars.ElementAt(0).Key].currentMapNode.CullStateTextures();
 
@@ -1124,7 +1123,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 					{
 						tutVidManager = null;
 
-						HelperRoutines.CommonScreenLoads.GameAudio.StopCurrentBGM();
+						GameAudio.StopCurrentBGM();
 						// The level chosen before the tutorial is loaded only after the tutorial
 						// reports stopped.
 						LoadLevel(levelToLoadAfterTutorial);
@@ -1386,7 +1385,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 			{
 				currentManagerState = ManagerStateEnum.WaitingOnGameIgnoreOnce;
 
-				HelperRoutines.CommonScreenLoads.GameAudio.StopWorldMapBGM();
+				GameAudio.StopWorldMapBGM();
 				LoadingScreen.Load(screenManager, true, (PlayerIndex)globalSettings.activePlayers.GetControllingPlayer(), new EliminationRoomGame());
 			}
 		}
@@ -1844,7 +1843,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 
 		private void PostVideoProcessing()
 		{
-			HelperRoutines.CommonScreenLoads.GameAudio.StopCurrentBGM();
+			GameAudio.StopCurrentBGM();
 
 			if (!ActiveBillboard.PostVideoProcessing())
 			{
@@ -1867,7 +1866,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 
 		private void billboard_GameLaunchedEvent(object sender, LevelLoadEventHandler e)
 		{
-			HelperRoutines.CommonScreenLoads.GameAudio.StopWorldMapBGM();
+			GameAudio.StopWorldMapBGM();
 
 			if (GlobalSettings.gameHostType == GameHostTypeEnum.Steam)
 			{
@@ -1891,7 +1890,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 
 		void billboard_TutorialVideoRequestedEvent(object sender, TutorialVideoRequestedEventHandler e)
 		{
-			HelperRoutines.CommonScreenLoads.GameAudio.StopWorldMapBGM();
+			GameAudio.StopWorldMapBGM();
 
 			miniLeaderboardComponent.Visible = false;
 
@@ -1998,8 +1997,8 @@ namespace CircuitGame.GameScreens.BillboardScreens
 
 			drawBillboardMapBehindVideo = false;
 
-			HelperRoutines.CommonScreenLoads.GameAudio.StopCurrentBGM();
-			HelperRoutines.CommonScreenLoads.GameAudio.PlayWorldMapBGM();
+			GameAudio.StopCurrentBGM();
+			GameAudio.PlayWorldMapBGM();
 		}
 
 		private static void billboard_SpecialButtonHandler(object sender, PlayerIndexEventArgs e)

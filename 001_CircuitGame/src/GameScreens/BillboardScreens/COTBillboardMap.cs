@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using CircuitGame.Overlays;
 using CircuitGame.CGInterfaces;
-using CircuitGame.Overlays.LCDGameObjects;
 using AlphaVersionNetworkTower.Src;
 
 namespace CircuitGame.GameScreens.BillboardScreens {

@@ -5,11 +5,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
 using CircuitGame.Transitions;
 using CircuitGame.HelperRoutines;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
-using CircuitGame.HelperRoutines.CommonScreenRoutines;
-using CircuitGame.GameScreens.MapScreens.Area2;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.GameStateData;
-using CircuitGame.Blueprints;
 
 namespace CircuitGame.GameScreens.BillboardScreens
 {

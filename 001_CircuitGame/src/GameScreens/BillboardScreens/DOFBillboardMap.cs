@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GameScreens.MapScreen;
-using CircuitGame.GameScreens.MapScreen.Areas;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame.GameScreens.BillboardScreens
 {

@@ -2,9 +2,9 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.Transitions;
-using CircuitGame.GameScreens.GameMainScreens.BillboardScreens.BillboardMaps;
 using CircuitGame.GameStateData;
 
 namespace CircuitGame.GameScreens.BillboardScreens

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
-using CircuitGame.SchematicPastry;
 using CircuitGame.CGInterfaces;
 
 namespace CircuitGame.GameScreens.BillboardScreens

@@ -10,7 +10,8 @@ using Microsoft.Xna.Framework.Media;
 using CircuitGame.Transitions;
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.GameStateData;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 
 namespace CircuitGame.GameScreens.BillboardScreens
 {

@@ -1,11 +1,9 @@
 using System;
 using CircuitGame.CGInterfaces;
-using CircuitGame.GameScreens.MapScreen;
-using CircuitGame.GameScreens.MapScreen.Areas;
-using CircuitGame.HelperRoutines.CommonFileRoutines;
+using CircuitGame.HelperRoutines;
+using static CircuitGame.HelperRoutines.CommonFileRoutines;
 using CircuitGame.Transitions;
 using Microsoft.Xna.Framework;
-using CircuitGame.HelperRoutines.AppSettings;
 using CircuitGame.GameStateData;
 
 namespace CircuitGame.GameScreens.BillboardScreens
