@@ -630,10 +630,10 @@ namespace CircuitGame
                 // Area one is built by hand instead of through BuildMapNodes, so it must repeat
                 // the same rules itself. Only the first node starts unlocked, and names use the
                 // same two-digit format.
-                MapNode n1 = new MapNode(Area.AreaOne, new Vector2(295, 130), Area1Levels[0], 0, BackgroundItemEnum.Stock, BoardBarrierLayoutEnum.None, BoardBarrierStyleEnum.BouncePass,BoardBarrierSideBias.RightOrBottom, MusicCategoryEnum.Puzzle);
-                MapNode n2 = new MapNode(Area.AreaOne, new Vector2(195, 240), Area1Levels[1], 0, BackgroundItemEnum.Boxes, BoardBarrierLayoutEnum.Vert, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Puzzle);
-                MapNode n3 = new MapNode(Area.AreaOne, new Vector2(385, 320), Area1Levels[2], 0, BackgroundItemEnum.Misc, BoardBarrierLayoutEnum.Vert, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Dexterity);
-                MapNode n4 = new MapNode(Area.AreaOne, new Vector2(235, 410), Area1Levels[3], 0, BackgroundItemEnum.Stock, BoardBarrierLayoutEnum.None, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Puzzle);
+                MapNode n1 = new MapNode(Area.AreaOne, new Vector2(295, 130), Area1Levels[0], 0, BackgroundItemEnum.Stock, -1, -1, -1, BoardBarrierLayoutEnum.None, BoardBarrierStyleEnum.BouncePass,BoardBarrierSideBias.RightOrBottom, MusicCategoryEnum.Puzzle);
+                MapNode n2 = new MapNode(Area.AreaOne, new Vector2(195, 240), Area1Levels[1], 0, BackgroundItemEnum.Boxes, -1, -1, -1, BoardBarrierLayoutEnum.Vert, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Puzzle);
+                MapNode n3 = new MapNode(Area.AreaOne, new Vector2(385, 320), Area1Levels[2], 0, BackgroundItemEnum.Misc, -1, -1, -1, BoardBarrierLayoutEnum.Vert, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Dexterity);
+                MapNode n4 = new MapNode(Area.AreaOne, new Vector2(235, 410), Area1Levels[3], 0, BackgroundItemEnum.Stock, -1, -1, -1, BoardBarrierLayoutEnum.None, BoardBarrierStyleEnum.BouncePass, BoardBarrierSideBias.LeftOrTop, MusicCategoryEnum.Puzzle);
 
                 n1.connectionPoint = new Vector2(494, 213);
                 n2.connectionPoint = new Vector2(435, 300);

@@ -59,11 +59,6 @@ namespace CircuitGame
         Off, On
     }
 
-    public enum DeathEffectStateEnum
-    {
-        Explode, ExplodePost, TravelBackA, TravelBackB, Respawn, FadeOut
-    }
-
     /// <summary>
     /// The death details travel in DeathEventArgs, not in the sender.
     /// </summary>

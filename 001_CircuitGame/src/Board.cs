@@ -10,56 +10,6 @@ using QuabeTo;
 
 namespace CircuitGame
 {
-    public enum BoardBarrierStyleEnum
-    {
-        HorizontalNoPassHorizontal,
-        HorizontalNoPassVertical,
-        HorizontalNoPassDiagonalDown,
-        HorizontalNoPassDiagonalUp,
-        VerticalNoPassHorizontal,
-        VerticalNoPassVertical,
-        VerticalNoPassDiagonalDown,
-        VerticalNoPassDiagonalUp
-    };
-    public enum BoardBarrierLayoutEnum
-    {
-        Vert,
-        Horiz,
-        Diag,
-        None
-    }
-    public enum BoardBarrierSideBias
-    {
-        Left,
-        Middle,
-        Right
-    }
-    public enum BoardId
-    {
-        _8_X_5, // noncampaign
-        _10_X_6,
-        _12_X_7,
-        _13_X_8,
-        _15_X_9,
-        _17_X_10,
-        _19_X_11,
-        _20_X_12,
-        _22_X_13, // noncampaign
-        _24_X_14,
-        _26_X_15,
-        _28_X_16,
-        None
-    }
-
-    public enum Area
-    {
-        TheCoin = 0,
-        TheCoins = 1,
-        TheConcentrative = 2,
-        ThePersistent = 3,
-        None = 4
-    }
-
     public class Board
     {
         #region Constants
@@ -680,9 +630,9 @@ namespace CircuitGame
           barrierIndexHorz = (short)(dimX/2);
           barrierIndexVert = (short)(dimY/2);
 
-          // With Left bias, an even dimension moves the barrier one step left or up of the centre.
+          // With LeftOrTop bias, an even dimension moves the barrier one step left or up of the centre.
           // Example: dimX 10 moves barrierIndexHorz from 5 to 4, while dimX 9 stays at 4.
-          if(BoardBarrierSideBias == BoardBarrierSideBias.Left)
+          if(BoardBarrierSideBias == BoardBarrierSideBias.LeftOrTop)
           {
             if(Math.IEEERemainder(dimX,2) == 0)
               barrierIndexHorz--;

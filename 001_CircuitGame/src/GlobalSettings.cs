@@ -30,6 +30,8 @@ namespace CircuitGame
     /// </summary>
     public class GlobalSettings
     {
+        // Frames per second of an AnimSprite that is given no duration (0).
+        public const float DEFAULT_ANIM_FRAME_RATE = 30f;
 
         public static class UpgradeSettings
         {

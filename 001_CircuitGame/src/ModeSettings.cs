@@ -3,17 +3,11 @@ using Microsoft.Xna.Framework;
 
 namespace CircuitGame
 {
-    public enum TerritoryPresets { Custom=0, SilverBullet=1, LandGrab=2, MineField=3, PanicRoom=4, VanillaBean=5 }
-    public enum ShrapnelSpeeds { Verrry = 0, Slow = 1, Normal = 2, Fast = 3, Dangerous =4, Puke=5 }
-    public enum Difficulty { Peaceful = 0, Relaxing = 1, Normal = 2, Challenging = 3, Impossible = 4 }
-    public enum SpiderSpeed { Lethargic = 0, Slow = 1, Normal = 2, Fast = 3, Hot =4 }
-    public enum BoardSize { Smallest =0, Small =1, Compact =2, Normal =3, Big =4, Bigger =5, VeryBig =6, ToFarAway =7, ARealUnit =8, InTheClouds =9, HugeMonster =10, NotForHumans =11 }
-
     public class ModeSettings
     {
         /// <summary>
-        /// Indexed by (int)BoardSize, so the table must keep one entry per BoardSize value, twelve
-        /// in all; a new enum value needs a new slot here.
+        /// Indexed by (int)BoardId, so the table must keep one entry per board size, twelve
+        /// in all; a new BoardId value needs a new slot here.
         /// </summary>
         public Microsoft.Xna.Framework.Vector2[] boardSizes = new Microsoft.Xna.Framework.Vector2[12];
         public int roundDuration = 60;

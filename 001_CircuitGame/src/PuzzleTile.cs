@@ -582,7 +582,7 @@ namespace CircuitGame
             }
             if (PuzzleTimeKillerTileBurst == null)
             {
-                PuzzleTimeKillerTileBurst = new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_killer/kt_burst_ss"), null, -1, 435, 435, 0.5f);
+                PuzzleTimeKillerTileBurst = new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_killer/kt_burst_ss"), null, -1, 435, 435, 0.5f, null);
             }
         }
 

@@ -296,7 +296,7 @@ namespace CircuitGame
 
             // The burst animation lasts half the time shrapnel takes to travel 300 units, e.g.
             // speed 600 gives 0.25 s.
-            stickyBombBurstAnim = new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_killer/kt_burst_ss"), null, -1, 435, 435, .5f * burstTime);
+            stickyBombBurstAnim = new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_killer/kt_burst_ss"), null, -1, 435, 435, .5f * burstTime, null);
         }
 
         public override void Initialize()

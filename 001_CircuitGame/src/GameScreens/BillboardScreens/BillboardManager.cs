@@ -554,7 +554,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 				AssetLoadedCallBack("LAYERS", null);
 
 				Tom.LGC(ScreenManager.Game.Content, ScreenManager.Game.GraphicsDevice);
-				MapCreature.LGC(ScreenManager.Game.Content);
+				MapCreature.LoadGraphicsContent(ScreenManager.Game.Content);
 
 				medalScoreComponent.LoadContent(screenManager.Game.Content);
 
