@@ -171,11 +171,12 @@ namespace CircuitGame
     }
 
     /// <summary>
-    /// None is 0, meaning no hosting service.
+    /// None is 0, meaning no hosting service. PC is the same value: the standalone PC game, which
+    /// saves to the local storage container (DataManagement.Save).
     /// </summary>
     public enum GameHostTypeEnum
     {
-        None, Steam, Onlive
+        None, Steam, Onlive, PC = None
     }
 
     /// <summary>

@@ -403,13 +403,13 @@ namespace CircuitGame
                     {
                         if (DataManagement.CurrentGameData.StoryDataDict.ContainsKey(currentCampaignType))
                         {
-                            CampaignData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                            StoryData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                             NameValuePairData targetCampaignProductData = targetCampaignData.States;
 
 
                             if (targetCampaignProductData.HasEntry("inventedSticky"))
                             {
-                                CampaignData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                                StoryData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                                 NameValuePairData tStates = tDatas.States;
 
                                 return tStates.GetValueAsBool("inventedSticky");
@@ -447,13 +447,13 @@ namespace CircuitGame
                     {
                         if (DataManagement.CurrentGameData.StoryDataDict.ContainsKey(currentCampaignType))
                         {
-                            CampaignData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                            StoryData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                             NameValuePairData targetCampaignProductData = targetCampaignData.States;
 
 
                             if (targetCampaignProductData.HasEntry("inventedEnergySteal"))
                             {
-                                CampaignData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                                StoryData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                                 NameValuePairData tStates = tDatas.States;
 
                                 return tStates.GetValueAsBool("inventedEnergySteal");

@@ -752,6 +752,38 @@ namespace CircuitGame
                 return 0;
             }
 
+            /// <summary>
+            /// Reads the User.dat that Save writes, from Steam's remote folder (as GetLocalFileSize
+            /// finds it): null when there is none, or with fileInUse set when it stayed locked
+            /// through fileAttemptMax tries. A cloud-versus-local conflict isn't detected here, so
+            /// conflictError stays false.
+            /// </summary>
+            public static byte[] GetBinaryFileContents(out bool fileInUse, out bool conflictError)
+            {
+                fileInUse = false;
+                conflictError = false;
+                if (GetLocalFileSize() == 0)
+                {
+                    return null;
+                }
+
+                string cachePath = GameStateData.HostInterface.SteamFileSystem.GetUserDataFolder().Replace("\\local", "\\remote");
+                cachePath += (cachePath.EndsWith("\\") ? "" : "\\") + "User.dat";
+                for (fileAttemptCount = 0; fileAttemptCount < fileAttemptMax; fileAttemptCount++)
+                {
+                    try
+                    {
+                        return File.ReadAllBytes(cachePath);
+                    }
+                    catch (IOException)
+                    {
+                        System.Threading.Thread.Sleep(fileAttemptDelay);
+                    }
+                }
+                fileInUse = true;
+                return null;
+            }
+
             public static unsafe void Save(byte[] data)
             {
                 fixed (byte* pData = data)
