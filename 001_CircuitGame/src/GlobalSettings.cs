@@ -405,13 +405,13 @@ namespace CircuitGame
                     {
                         if (DataManagement.CurrentGameData.StoryDataDict.ContainsKey(currentCampaignType))
                         {
-                            CampaignData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                            StoryData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                             NameValuePairData targetCampaignProductData = targetCampaignData.States;
 
 
                             if (targetCampaignProductData.HasEntry("inventedSticky"))
                             {
-                                CampaignData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                                StoryData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                                 NameValuePairData tStates = tDatas.States;
 
                                 return tStates.GetValueAsBool("inventedSticky");
@@ -449,13 +449,13 @@ namespace CircuitGame
                     {
                         if (DataManagement.CurrentGameData.StoryDataDict.ContainsKey(currentCampaignType))
                         {
-                            CampaignData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                            StoryData targetCampaignData = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                             NameValuePairData targetCampaignProductData = targetCampaignData.States;
 
 
                             if (targetCampaignProductData.HasEntry("inventedEnergySteal"))
                             {
-                                CampaignData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
+                                StoryData tDatas = DataManagement.CurrentGameData.StoryDataDict[currentCampaignType];
                                 NameValuePairData tStates = tDatas.States;
 
                                 return tStates.GetValueAsBool("inventedEnergySteal");
