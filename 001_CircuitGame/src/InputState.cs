@@ -1737,7 +1737,7 @@ namespace CircuitGame
             }
         }
 
-        public bool PlayerInputLeft(bool newPress, PlayerIndex? controllingPlayer)
+        public bool PlayerInputLeft(bool newPress, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
             bool isKBInput = false;
@@ -1791,7 +1791,7 @@ namespace CircuitGame
             }
         }
 
-        public bool PlayerInputRight(bool newPress, PlayerIndex? controllingPlayer)
+        public bool PlayerInputRight(bool newPress, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
             bool isKBInput = false;
@@ -1924,7 +1924,7 @@ namespace CircuitGame
         }
 
 
-        public bool PlayerInputUp(bool newPress, PlayerIndex? controllingPlayer)
+        public bool PlayerInputUp(bool newPress, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
             bool isKBInput = false;
@@ -1975,7 +1975,7 @@ namespace CircuitGame
             }
         }
 
-        public bool PlayerInputDown(bool newPress, PlayerIndex? controllingPlayer)
+        public bool PlayerInputDown(bool newPress, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
             bool isKBInput = false;
@@ -2258,7 +2258,7 @@ namespace CircuitGame
         /// This enables a first keypress pause followed by quick repeat keypresses. 
         /// </param>
         /// <param name="LTSDelaySubsequentAnalogInput"></param>
-        public void StartMonitoringLeftThumbstick(float MovementThresholdPercentage, bool EnableDualDelays, double LTSDelayAfterFirstAnalogInput, double LTSDelaySubsequentAnalogInput)
+        public void StartMonitoringLeftThumbstick(float MovementThresholdPercentage, bool EnableDualDelays, double LTSDelayAfterFirstAnalogInput = 0.5, double LTSDelaySubsequentAnalogInput = 0.1)
         {
             try
             {

@@ -280,7 +280,7 @@ namespace CircuitGame
                 string line = "description goes here";
                 // Default narrator colour; non-narrator text turns red below, but billboard cases
                 // force white again.
-                Color fontColor = new Color(255, 255, 255, TransitionAlpha);
+                Color fontColor = new Color(255, 255, 255, (int)TransitionAlpha);
                 Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
                 Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
                 Vector2 textSize = textFont.MeasureString(line);
@@ -288,10 +288,10 @@ namespace CircuitGame
                 StoryText storyText = null;
 
                 if (narrator == false)
-                    fontColor = new Color(255, 0, 0, TransitionAlpha);
+                    fontColor = new Color(255, 0, 0, (int)TransitionAlpha);
 
                 if (specialCase == DescriptionSpecialCase.OpeningBillboard || specialCase == DescriptionSpecialCase.Billboard)
-                    fontColor = new Color(255, 255, 255, TransitionAlpha);
+                    fontColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the sprite effect.
                 spriteBatch.Begin();

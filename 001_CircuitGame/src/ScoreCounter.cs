@@ -135,7 +135,7 @@ namespace CircuitGame
         public delegate void timerFinishedDelegate();
         public timerFinishedDelegate timerFinished;
 
-        public Timer(float timeTotal, timerFinishedDelegate timerFinishedMethod)
+        public Timer(float timeTotal, timerFinishedDelegate timerFinishedMethod = null)
         {
             setTimeTotal(timeTotal);
             if (timerFinishedMethod != null)

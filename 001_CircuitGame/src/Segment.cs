@@ -506,7 +506,7 @@ namespace CircuitGame
                 moveGoalScreenPosition = parentCreature.board.getNode(boardPosition).screenPositionC;
             }
 
-            // The goal is clamped by ScreenSafe before the travel distance is taken from it.
+            // The goal is offset into the safe box before the travel distance is taken from it.
             moveGoalScreenPosition = ScreenSafe.MakeScreenSafe(moveGoalScreenPosition);
 
             moveBandFactor = MoveBandFactor;
