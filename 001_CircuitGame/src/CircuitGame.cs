@@ -395,7 +395,7 @@ namespace CircuitGame
 			{
 				// If local gamer, handles pausing when game window loses focus.
 				// If host type is a Steam host, handles pausing when steam overlay appears.
-				if ((GlobalSettings.currentGameScope == GameSettingsMode.Local && isGameActive && !ScreenManager.gameInstance.IsActive) ||
+				if ((GlobalSettings.currentGameScope == GameScope.Local && isGameActive && !ScreenManager.gameInstance.IsActive) ||
 					(GlobalSettings.gameHostType == GameHostTypeEnum.Steam && HostInterface.hostOverlayVisible))
 				{
 					isGameActive = false;

@@ -210,7 +210,7 @@ namespace CircuitGame
             int globalBoardSizeIndex = globalSettings.localSettings.boardSizeIndex;
             // Indexes boardSizes with the saved index, so a negative or too-large boardSizeIndex
             // throws here on every refresh.
-            float globalBoardSize = globalSettings.localSettings.boardSizes[globalBoardSizeIndex];
+            Vector2 globalBoardSize = globalSettings.localSettings.boardSizes[globalBoardSizeIndex];
 
             boardSizeMenuEntry.Text = tab + "Board Size";
             boardSizeMenuEntry.Value = globalSettings.localSettings.boardSizeMode.ToString();

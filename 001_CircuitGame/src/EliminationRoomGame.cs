@@ -1078,7 +1078,7 @@ namespace CircuitGame
                                     {
                                         AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.NoEnergyStolen4_05);
                                     }
-                                    if ((GlobalSettings.currentCampaignType == CampaignType.Story) && (AreaMapData.GetInstance().activatedNode.nodeArea == Area.AreaSix) &&
+                                    if ((GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayerCampaign) && (AreaMapData.GetInstance().activatedNode.nodeArea == Area.AreaSix) &&
                                         AreaMapData.AreaLevels.GetRelativeIndex(AreaMapData.GetInstance().activatedNode.nodeArea, GlobalSettings.currentCampaignType, AreaMapData.GetInstance().activatedNode.levelNumberToLoad) == 4)
                                     {
                                         AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.NoEnergyStolen6_05);

@@ -8,7 +8,7 @@ namespace CircuitGame
     /// <summary>
     /// Active is 0, so a default particle state is Active.
     /// </summary>
-    public enum EnergyParticleState { Active, Obtained, Orbiting, Inactive };
+    public enum EnergyParticleState { Active, Obtained, Orbiting, Inactive, Present = Active };
 
     public enum ParticleType
     {

@@ -22,7 +22,8 @@ namespace CircuitGame
         BGMBadvoca,
         BGM130LittleViruses,
         BGMMindGames,
-        BGMCredits
+        BGMCredits,
+        none = None
     }
 
     /// <summary>
@@ -132,12 +133,13 @@ namespace CircuitGame
 
     public enum BackgroundScreenTypeEnum
     {
-        Simple, EmbededPictureViewer
+        Simple, EmbededPictureViewer, Static = Simple
     }
 
     public enum CampaignTypeEnum
     {
-        SinglePlayerCampaign, MultiPlayerCampaign
+        SinglePlayerCampaign, MultiPlayerCampaign, Arcade, TimJohnDLC,
+        SinglePlayer = SinglePlayerCampaign, MultiPlayer = MultiPlayerCampaign, MultyPlayer = MultiPlayerCampaign
     }
 
     public enum DescriptionCase
@@ -162,7 +164,7 @@ namespace CircuitGame
 
     public enum EmotionEnum
     {
-        Neutral, Thrilled, Happy, Angry, Scared
+        Neutral, Thrilled, Happy, Angry, Scared, None
     }
 
     public enum EyeMovementTypeEnum

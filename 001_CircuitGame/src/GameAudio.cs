@@ -542,7 +542,7 @@ namespace CircuitGame
 
                 // The pulse only runs in Territory mode; in other modes all three pulse methods do
                 // nothing.
-                if (GlobalSettings.gameMode == MainGameModeEnum.Territory)
+                if (GlobalSettings.gameMode == GameMode.Territory)
                 {
                     // Overwrites the previous pulse cue without stopping it, so calling StartPulse
                     // twice leaves the first cue playing untracked.
@@ -559,7 +559,7 @@ namespace CircuitGame
                 if (GlobalSettings.isMuted)
                     return;
 
-                if (GlobalSettings.gameMode == MainGameModeEnum.Territory)
+                if (GlobalSettings.gameMode == GameMode.Territory)
                     if(  currentlevelPulseSFX != null )
                         currentlevelPulseSFX.Pause();
             }
@@ -569,7 +569,7 @@ namespace CircuitGame
         {
             if (AudioEnabled)
             {
-                if (GlobalSettings.gameMode == MainGameModeEnum.Territory)
+                if (GlobalSettings.gameMode == GameMode.Territory)
                     if( currentlevelPulseSFX != null )
                         currentlevelPulseSFX.Stop(AudioStopOptions.AsAuthored);
             }

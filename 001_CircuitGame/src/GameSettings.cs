@@ -7,12 +7,19 @@ namespace CircuitGame
 {
     public enum GameMode
     {
-        Puzzle, Territory
+        Puzzle, Territory,
+        // Other names the code uses for the puzzle mode; currentLevel has only the slots 0 and 1.
+        Ace = Puzzle, Campaign = Puzzle, Elimination = Puzzle, Treasure = Puzzle
     }
 
     public enum GameSettingsMode
     {
         Online, Local
+    }
+
+    public enum GameScope
+    {
+        Local, Online, Attract, Puzzle
     }
 
     public enum SettingsType

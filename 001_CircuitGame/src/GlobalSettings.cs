@@ -596,7 +596,7 @@ namespace CircuitGame
         public static readonly Color standardPressAFontColorDisabled = new Color(90, 90, 90);
 
         // Local to schematic player's game scope.
-        public static GameSettingsMode currentGameScope = GameSettingsMode.Local;
+        public static GameScope currentGameScope = GameScope.Local;
 
         // Colors of the difrernt modes on the campaign schematic screen nodes perSE (for AVNT, not Tron Stars)
         public static readonly Color colorSchematicNormal   = Color.White;

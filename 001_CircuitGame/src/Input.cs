@@ -44,7 +44,8 @@ namespace CircuitGame
         AllKeyboard,
         Keyboard,
         Controller,
-        ControllerAndAllKeyboard
+        ControllerAndAllKeyboard,
+        InputNull = None
     }
 
     /// <summary>
@@ -52,7 +53,7 @@ namespace CircuitGame
     /// </summary>
     public enum ControllerTypeEnum
     {
-        NotAController, XInputGamePadStyle, DInputStyle
+        NotAController, XInputGamePadStyle, DInputStyle, None = NotAController
     }
 
     public enum TriggerDirectionStateEnum

@@ -145,7 +145,7 @@ namespace CircuitGame
 
             exampleGame = new ExampleGame(ExampleGameType.LastPlayed1);
 
-            GlobalSettings.currentGameScope = GameSettingsMode.Local;
+            GlobalSettings.currentGameScope = GameScope.Local;
             // Entries start lower on the screen to leave room for the title image drawn at the
             // top.
             menuItemStartingPosition.Y = 300;
@@ -460,7 +460,7 @@ namespace CircuitGame
 
             // Online play uses the local difficulty setting, copied through SetDifficulty before
             // the network configuration screen loads.
-            GlobalSettings.currentGameScope = GameSettingsMode.Online;
+            GlobalSettings.currentGameScope = GameScope.Online;
             globalSettings.territoryMode = TerritoryMode.Campaign;
             globalSettings.useRandomLevels = true;
             globalSettings.SetDifficulty(globalSettings.localSettings.difficultyMode, GameSettingsMode.Local);

@@ -133,7 +133,7 @@ namespace CircuitGame
         { }
 
         public PressA(SpriteFont font, Texture2D aButton, Texture2D keyBoard_aButton, Color color, string suffix,
-            int xOffset, int yOffset, bool showPrefixMessage)
+            int xOffset, int yOffset, bool showPrefixMessage = false)
         {
             // Store params..
             this.font = font;

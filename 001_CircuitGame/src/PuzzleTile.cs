@@ -736,7 +736,7 @@ namespace CircuitGame
                     // This is the only place the achievement is awarded: after a finished turn
                     // with two or more players, a barrier board and an owner, when the tile lies
                     // outside the owner's own region.
-                    if (GlobalSettings.numPlayers >= 2 && board != null && board.BoardBarrierStyle != DynamicBarrierConfig.BarrierToType.empty &&
+                    if (GlobalSettings.numPlayers >= 2 && board != null && board.BoardBarrierStyle != BoardBarrierStyleEnum.NoneOrIgnore &&
                         owner != null && !AchievementManagement.HasEarnedAchievement(AchievementManagement.AchievementTypeEnum.BarrierTileTurn))
                     {
                         int myRegion = board.GetRegionByPlayerIndex((int)owner.tomCoreInfo.playerIndex);

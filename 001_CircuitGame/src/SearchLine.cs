@@ -828,7 +828,7 @@ namespace CircuitGame
                 {
                     EnergyBumperParticle currentParticle = energyBumper.particles[i];
                     int orientationAngleDestructive = 1;
-                    if (currentParticle.state == EnergyBumperParticle.StateEnum.orbiting)
+                    if (currentParticle.state == EnergyParticleState.Orbiting)
                     {
                         if (velocity.Y != 0)
                         {
@@ -963,7 +963,7 @@ namespace CircuitGame
                                                         }
                                                     }
 
-                                                    if (abParticle.state == EnergyBumperParticle.StateEnum.orbiting && abParticle.energyAbosrptionOccurring(worm.creatureNum) == true)
+                                                    if (abParticle.state == EnergyParticleState.Orbiting && abParticle.energyAbosrptionOccurring(worm.creatureNum) == true)
                                                     {
                                                         //achivement tracking for ass grabs
                                                         if (variant == SpiderVariantEnum.chasing && abParticle.pelletSide == EnergyBumperParticle.PelletSideEnum.Back)

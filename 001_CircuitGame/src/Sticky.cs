@@ -171,7 +171,7 @@ namespace CircuitGame
         {
             if (enabled)
             {
-                if (trappedWorm == null && GlobalSettings.gameMode != GameModeEnum.SinglePlayer)
+                if (trappedWorm == null && GlobalSettings.gameMode != GameMode.Puzzle)
                 {
                     foreach (Tom worm in board.wormGame.worms)
                     {
@@ -188,7 +188,7 @@ namespace CircuitGame
                         }
                     }
                 }
-                if (trappedWorm == null && GlobalSettings.gameMode == GameModeEnum.SinglePlayer)
+                if (trappedWorm == null && GlobalSettings.gameMode == GameMode.Puzzle)
                 {
                     // Iterates backwards because trap removes the searcher from targetSearchers
                     // during the loop.
@@ -212,7 +212,7 @@ namespace CircuitGame
                             searcher.destroy(boardPosition, trappedSearcher, color);
                             Destroy();
 
-                            if (GlobalSettings.gameMode == GameModeEnum.SinglePlayer &&
+                            if (GlobalSettings.gameMode == GameMode.Puzzle &&
                                 GlobalSettings.currentCampaignType == CampaignTypeEnum.MultiPlayerCampaign &&
                                 board != null && board.area == Area.AreaThree && board.relativeLevelNum == 5 &&
                                 board.searchLines != null && board.searchLines.TrueForAll(AllDisabled))

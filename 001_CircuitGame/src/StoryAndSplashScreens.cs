@@ -86,7 +86,7 @@ namespace CircuitGame
 
                     string modeString;
 
-                    GameStateData.HostInterface.GetLeaderboardInfoList(LeaderboardTypeEnum.Invalid);
+                    GameStateData.HostInterface.GetLeaderboardInfoList(0);
 
                     modeString = string.Empty;
 

@@ -5,7 +5,7 @@ namespace CircuitGame
 {
     public enum TerritoryMode
     {
-        Campaign, Battle
+        Campaign, Battle, FreeForAll, Single
     }
 
     /// <summary>

@@ -23,7 +23,13 @@ namespace QuabeTo
         AnimRedGears,
         AnimBrownGears,
         RandomImage,
-        RandomAny
+        RandomAny,
+        // The names the game uses (BackgroundManagement, AreaMapData).
+        NoneOrUnknown = None, Random = RandomImage,
+        BlueCPU = AnimBlueCPU, GreenCPU = AnimGreenCPU, RedGears = AnimRedGears, BrownGears = AnimBrownGears, Clockworks = AnimClockWork,
+        BoardBg01 = RandomAny + 1, Orange, BoardBgMotherboardPurple, BoardBgCpuOrange, BoardBgCpuOrangeAlt, Squares, DotsHexes, LargeHexes, PurpleHexes,
+        BooksHorizontal, BooksVertical, BowTies, Boxes, Cellular, FireWires, Futon, Hidden, Misc, Money, Roses, Shoes,
+        SpeakersAcousticFoam, Stock, Territory, Ties, TvScreens, UsbHubs
     }
     public enum PuzzleTileVariant
     {
@@ -33,6 +39,13 @@ namespace QuabeTo
         Invisible,
         Killer,
         Mystery,
+        EnergySource,
+        TerritorySource,
+        // The game's names for the parser's values. Basic to Mystery (0-5) also index
+        // PuzzleTile.variantColors; the editor's cycle skips 2, the wrap-around (relay) tile.
+        Default = Basic, baseTile = Basic, unmovableTile = Unmovable, LockedVariant = Unmovable, UnmovableBlank = Unmovable,
+        rockMaterialTile = Relay, wrapAroundVariant = Relay, diffuseTile = Invisible, killTile = Killer, RedVariant = Killer,
+        mysteryTile = Mystery, MysteryVariant = Mystery,
     }
 
     /// <summary>

@@ -7,7 +7,12 @@ namespace QuabeTo
         Basic,
         Energy,
         Indestructable,
-        Chasing
+        Chasing,
+        Omega,
+        // The game's names for the parser's values. Energy spiders use the source texture and
+        // leave an energy source when destroyed; a spider given no variant stays Basic.
+        normal = Basic, None = Basic, Standard = Basic, energy = Energy, source = Energy,
+        indestructable = Indestructable, chasing = Chasing
     }
 
     /// <summary>

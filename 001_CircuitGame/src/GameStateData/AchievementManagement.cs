@@ -63,6 +63,10 @@ namespace CircuitGame.GameStateData
             TerritorySurvivor,
             TerritoryTheif,
             TerritorySuicidal,
+            AbsolutelyAmazing,
+            CodeCruncher,
+            Smart68RemoverAdvanced,
+            Smart68RemoverMP,
             /// <summary>
             /// This is a sentinel that sets the loop bound in Initalize and is not an achievement.
             /// </summary>

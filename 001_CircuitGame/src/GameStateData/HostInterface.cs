@@ -608,7 +608,7 @@ namespace CircuitGame.GameStateData
             public static void ResetAllLBScores(bool includeUnbeaten)
             {
                 GlobalSettings.GetInstance().activePlayers.Clear();
-                GlobalSettings.GetInstance().activePlayers.AddPlayer(PlayerNumberEnum.PlayerOne);
+                GlobalSettings.GetInstance().activePlayers.AddPlayer(0);
 
                 AreaMapData map = AreaMapData.GetInstance();
                 List<LeaderboardInfo> leaderboardInfoList = HostInterface.GetLeaderboardInfoList(0);

@@ -12,7 +12,7 @@ namespace CircuitGame.HelperRoutines
         public const int SCREEN_WIDTH = 1280;
         public const int SCREEN_HEIGHT = 720;
         //This funcitons as the import for texture premultiplication. Should be called in the TextureLoader Class      
-        public static Color PreMultiplyAlpha(Color SourceColorWithAlpha)
+        public static Color PreMultiplyAlpha(this Color SourceColorWithAlpha)
         {
             try
             {

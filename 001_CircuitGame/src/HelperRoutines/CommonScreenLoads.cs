@@ -420,7 +420,7 @@ namespace CircuitGame.HelperRoutines
                 disconnectedPlayerIndex = inputPlayerIndex;
                 // Only the campaign or player one gets the quit option. Other players get the
                 // ignore option instead.
-                if (GlobalSettings.currentCampaignType == CampaignMode.Campaign || inputPlayerIndex == PlayerIndex.One)
+                if (GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayerCampaign || inputPlayerIndex == PlayerIndex.One)
                 {
                     ctrlDisconnectedMB.controllingPlayerConfirm = inputPlayerIndex;
                     ctrlDisconnectedMB.message = inputPlayerMessage;

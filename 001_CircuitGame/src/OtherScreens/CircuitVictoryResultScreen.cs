@@ -157,7 +157,7 @@ namespace CircuitGame.OtherScreens
                 this.currentTotal = currentEnergy;
                 currentLevelName = node.levelName;
 
-                int area = node.nodeArea;
+                int area = (int)node.nodeArea;
                 int level = node.levelNumberToLoad;
 
                 currentLevelName = node.levelName;
@@ -484,7 +484,7 @@ namespace CircuitGame.OtherScreens
             /* ok to just add the role selector screen because upon acceptance or save method,
              * exit of the screen will be automated for the time being.
              */
-            string key = globalSettings.currentLevel[0];
+            string key = globalSettings.currentLevel[0].ToString();
 
             // With more than one player the role result screen comes next. A single player goes
             // straight to the billboard loading screen.

@@ -1486,7 +1486,7 @@ namespace CircuitGame.OtherScreens
 		/// <summary>
 		/// Broadcast a Message to all connected Clients, optionally excluding one of them.
 		/// </summary>
-		public void BroadcastMessageToClients(MessageTypeEnum MessageType, SubMessageTypeEnum SubMessageType, byte[] Message, PlayerIndex? clientToExcludePlayerIndex, PlayerIndex playerOfInterest)
+		public void BroadcastMessageToClients(MessageTypeEnum MessageType, SubMessageTypeEnum SubMessageType, byte[] Message, PlayerIndex? clientToExcludePlayerIndex = null, PlayerIndex playerOfInterest = PlayerIndex.One)
 		{
 			foreach (KeyValuePair<PlayerIndex, HostObject> keyPair in this.clientDict)
 			{
@@ -1628,7 +1628,9 @@ namespace CircuitGame.OtherScreens
 			EventPlayerDied,
 			EventGameEnded,
 			EventLoadResultScreen,
-			EventRestartGame
+			EventRestartGame,
+			GrindPlayerPressStart = GrindStart,
+			GrindPlayerPressStop = GrindEnd
 		}
 
 		[Serializable]

@@ -187,9 +187,9 @@ namespace CircuitGame.OtherScreens
             // These three roles show no score, so AmountAccumulated keeps its last value for them.
             switch (awardedRole)
             {
-                case (int)TomSWrapper.TomButtons.GotCursor:
-                case (int)TomSWrapper.TomButtons.GotBackYard:
-                case (int)TomSWrapper.TomButtons.GotChinatown:
+                case (int)RoleTypes.RoleNone:
+                case (int)RoleTypes.Puzzle_GloryHound:
+                case (int)RoleTypes.Territory_GloryHound:
                     break;
                 default:
                     AmountAccumulated = rDistributor.AchievedValue(playerIndex, awardedRole);

@@ -4,7 +4,8 @@ namespace CircuitGame.OtherScreens
 {
     /// <summary>
     /// RoleNone is pinned at 0; puzzle roles take 1 to 9, territory roles 10 to 20, and
-    /// NumberOfRoles is 21 only while it stays last.
+    /// NumberOfRoles is 21 only while it stays after them. The names after it are the ones
+    /// Tom.cs counts under, each on the slot (and descriptor) with the same statistic.
     /// </summary>
     public enum RoleTypes
     {
@@ -30,6 +31,13 @@ namespace CircuitGame.OtherScreens
         Territory_Bumper,
         Territory_DareDevil,
 
-        NumberOfRoles
+        NumberOfRoles,
+        AllRoles = NumberOfRoles,
+        Puzzle_SelfDestruct = Puzzle_Suicidal, Territory_TileCoverer = Puzzle_Mastermind, Puzzle_Blamer = Puzzle_GloryHound,
+        Puzzle_Speedster = Puzzle_Forager, Puzzle_Releaser = Puzzle_Bumper, Puzzle_NotUseful = Puzzle_Wuss,
+        Puzzle_Pacifist = Puzzle_DareDevil, Puzzle_Shocktrooper = Puzzle_Glitcher,
+        Territory_UnderAchiever = Territory_Suicidal, Territory_SelfDestruct = Territory_Hunter,
+        Territory_HelperPunisher = Territory_Thief, Territory_Chaser = Territory_WussFactory,
+        Territory_Rescuer = Territory_Bumper, Territory_PacktoMan = Territory_DareDevil
     }
 }

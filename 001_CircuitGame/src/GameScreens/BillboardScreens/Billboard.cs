@@ -351,7 +351,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             if (!this.IsActive)//only show the base billboard if it's not active
             {
                 if (currentBillboardTexture != null) spriteBatch.Draw(currentBillboardTexture, this.CurrentBillboadScreenPosition, null, Color.White, 0f, Vector2.Zero, globalScale, SpriteEffects.None, 0.5f);
-                PlayerIndex playerIndex = globalSettings.activePlayers.GetControllingPlayer();
+                PlayerIndex playerIndex = (PlayerIndex)globalSettings.activePlayers.GetControllingPlayer();
 
                 if (hasArrow)
                 {

@@ -85,7 +85,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             {
                 // Any campaign type other than SinglePlayer gets the multiplayer achievement.
                 // Achievements are only awarded when the host is Steam.
-                if (GlobalSettings.currentCampaignType == CampaignType.SinglePlayer)
+                if (GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayer)
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaSixSP);
                 else
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaSixMP);

@@ -81,7 +81,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // single-player and multiplayer versions.
             if (GlobalSettings.gameHostType == GameHostTypeEnum.Steam)
             {
-                if (GlobalSettings.currentCampaignType == CampaignType.SinglePlayer)
+                if (GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayer)
                 {
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaFourSP);
                 }

@@ -117,7 +117,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // multiplayer.
             if (GlobalSettings.gameHostType == GameHostTypeEnum.Steam)
             {
-                if (GlobalSettings.currentCampaignType == CampaignType.SinglePlayerCampaign)
+                if (GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayerCampaign)
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaThreeSP);
                 else
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaThreeMP);

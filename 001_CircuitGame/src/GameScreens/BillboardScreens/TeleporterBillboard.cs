@@ -91,7 +91,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // multiplayer.
             if (GlobalSettings.gameHostType == GameHostTypeEnum.Steam)
             {
-                if (GlobalSettings.currentCampaignType == CampaignMode.Campaign)
+                if (GlobalSettings.currentCampaignType == CampaignTypeEnum.SinglePlayerCampaign)
                 {
                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.CompletedAreaTwoSP);
                 }
