@@ -1,0 +1,223 @@
+#!/usr/bin/env python3
+"""Makes the placeholder content the game loads (the real art, sound, fonts, effects and videos are not in
+the repository), and the plain level table levels/pL1.
+
+    python3 make_placeholders.py [path/to/assets.tsv]     (default: ../shared/assets.tsv beside the repository)
+
+Every name in assets.tsv (but the XACT Audio files) gets an .xnb for MonoGame 3.8 DesktopGL:
+  Texture2D    a 1x1 transparent image
+  SoundEffect  50 ms of 16-bit mono silence
+  Effect       MGFX v10 for OpenGL: one sprite pass-through pixel shader (texture * vertex colour), with the
+               techniques and parameters the game's code sets on it (EFFECTS below)
+  SpriteFont   DejaVu (fonts-dejavu) at the size the name suggests, built by MonoGame's content builder:
+               dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path /tmp/mgcb; MGCB=/tmp/mgcb/mgcb
+  Video        a tiny .xnb read by stubs/Video.cs (duration in ms, frames per second): a blank video
+  List<Level>  levels/pL1.xnb naming levels/pL1.txt, read by QuabeTo.LevelReader with Level.InitializeFromFile
+"""
+import os, shutil, struct, subprocess, sys, tempfile, zlib
+
+HERE = os.path.dirname(os.path.abspath(__file__))
+ASSETS = sys.argv[1] if len(sys.argv) > 1 else os.path.join(HERE, "..", "..", "..", "shared", "assets.tsv")
+
+
+def uleb(n):
+    out = b""
+    while True:
+        b, n = n & 0x7F, n >> 7
+        out += bytes([b | (0x80 if n else 0)])
+        if not n:
+            return out
+
+
+def string(s):
+    s = s.encode("utf-8")
+    return uleb(len(s)) + s
+
+
+def i32(*v):
+    return struct.pack("<%di" % len(v), *v)
+
+
+def xnb(reader, data):
+    """An uncompressed DesktopGL .xnb holding one object of the given reader's type."""
+    body = uleb(1) + string(reader) + i32(0) + uleb(0) + uleb(1) + data
+    return b"XNBd" + bytes([5, 0]) + struct.pack("<I", 10 + len(body)) + body
+
+
+def texture():
+    return xnb("Microsoft.Xna.Framework.Content.Texture2DReader", i32(0, 1, 1, 1, 4) + bytes(4))
+
+
+def sound(rate=22050, ms=50):
+    samples = rate * ms // 1000
+    fmt = struct.pack("<HHIIHHH", 1, 1, rate, rate * 2, 2, 16, 0)
+    return xnb("Microsoft.Xna.Framework.Content.SoundEffectReader",
+               i32(len(fmt)) + fmt + i32(samples * 2) + bytes(samples * 2) + i32(0, samples, ms))
+
+
+# Sprite pixel shader as mgfxc writes it for OpenGL; SpriteBatch's own vertex shader stays in place.
+PIXEL_SHADER = b"""#ifdef GL_ES
+precision mediump float;
+precision mediump int;
+#endif
+
+uniform sampler2D ps_s0;
+varying vec4 vFrontColor;
+#define ps_v0 vFrontColor
+varying vec4 vTexCoord0;
+#define ps_t0 vTexCoord0
+#define ps_oC0 gl_FragColor
+
+void main()
+{
+	ps_oC0 = texture2D(ps_s0, ps_t0.xy) * ps_v0;
+}
+"""
+
+# effect: ([techniques], [(parameter, kind)]); kinds: float, float4, bool, texture.
+EFFECTS = {
+    "effects/GreenScreenEffect": (["GreenScreen", "GreenScreenStencil"],
+                                  [(p, "float") for p in ("xMinR", "xMaxR", "xMinG", "xMaxG", "xMinB", "xMaxB", "xAlphaFactor")]
+                                  + [("StencilTexture", "texture")]),
+    "effects/breathing": (["Breathing"], []),
+    "effects/glitch": (["Glitch"], [("time", "float"), ("glitchyness", "float"), ("glitchColor", "float4"), ("isPrey", "bool")]),
+    "effects/pictureEffect": (["Dissolve", "CleanEdges"], [("DissolveTexture", "texture"), ("xAlphafactor", "float")]),
+    "effects/schematicGlitch": (["HorizGlitch"], [("time", "float"), ("xGlitchFactor", "float"), ("xIsPopping", "bool")]),
+}
+KINDS = {  # class, type, rows, columns, default data
+    "float": (0, 3, 1, 1, struct.pack("<f", 0)),
+    "float4": (1, 3, 1, 4, struct.pack("<4f", 0, 0, 0, 0)),
+    "bool": (0, 1, 1, 1, i32(0)),
+    "texture": (3, 7, 0, 0, b""),
+}
+
+
+def effect(name):
+    techniques, params = EFFECTS[name]
+    params = [("Texture", "texture")] + params
+    out = i32(0)                                                   # constant buffers
+    out += i32(1) + b"\0" + i32(len(PIXEL_SHADER)) + PIXEL_SHADER  # one pixel shader
+    out += bytes([1, 0, 0, 0, 0]) + string("ps_s0") + bytes([0])   # its sampler, bound to parameter 0 (Texture)
+    out += bytes([0, 0])                                           # no constant buffers, no attributes
+    out += i32(len(params))
+    for pname, kind in params:
+        cls, typ, rows, cols, data = KINDS[kind]
+        out += bytes([cls, typ]) + string(pname) + string("") + i32(0) + bytes([rows, cols]) + i32(0, 0) + data
+    out += i32(len(techniques))
+    for t in techniques:  # one pass: no vertex shader, pixel shader 0, no state objects
+        out += string(t) + i32(0) + i32(1) + string("") + i32(0) + i32(-1, 0) + bytes(3)
+    key = zlib.crc32(name.encode()) & 0x7FFFFFFF                   # effects are cached by this key
+    mgfx = b"MGFX" + bytes([10, 0]) + i32(key) + out + b"MGFX"
+    return xnb("Microsoft.Xna.Framework.Content.EffectReader", i32(len(mgfx)) + mgfx)
+
+
+# font: (file under /usr/share/fonts/truetype/dejavu, size, spacing)
+FONTS = {
+    "fonts/Futura34": ("DejaVuSans.ttf", 34, 0), "fonts/Futura36Bold": ("DejaVuSans-Bold.ttf", 36, 0),
+    "fonts/Futura48": ("DejaVuSans.ttf", 48, 0), "fonts/NuSchoolMilitia": ("DejaVuSans-Bold.ttf", 20, 0),
+    "fonts/NuSchoolMil16": ("DejaVuSans-Bold.ttf", 16, 0), "fonts/NuSchoolMil18": ("DejaVuSans-Bold.ttf", 18, 0),
+    "fonts/NuSchoolMil19Wide": ("DejaVuSans-Bold.ttf", 19, 2), "fonts/NuSchoolMil22": ("DejaVuSans-Bold.ttf", 22, 0),
+    "fonts/NuSchoolMil60": ("DejaVuSans-Bold.ttf", 60, 0), "fonts/NuSchoolMil62Wide": ("DejaVuSans-Bold.ttf", 62, 4),
+    "fonts/menufont": ("DejaVuSans.ttf", 18, 0), "fonts/menufont24": ("DejaVuSans.ttf", 24, 0),
+    "fonts/ocraStd": ("DejaVuSansMono.ttf", 14, 0), "fonts/ocraStd16": ("DejaVuSansMono.ttf", 16, 0),
+    "fonts/ocraStd18": ("DejaVuSansMono.ttf", 18, 0), "fonts/terminalFont": ("DejaVuSansMono.ttf", 14, 0),
+    "fonts/puzzleFail": ("DejaVuSans-Bold.ttf", 28, 0), "fonts/scorecounter": ("DejaVuSans-Bold.ttf", 24, 0),
+}
+SPRITEFONT = """<?xml version="1.0" encoding="utf-8"?>
+<XnaContent xmlns:Graphics="Microsoft.Xna.Framework.Content.Pipeline.Graphics">
+  <Asset Type="Graphics:FontDescription">
+    <FontName>/usr/share/fonts/truetype/dejavu/%s</FontName>
+    <Size>%d</Size>
+    <Spacing>%d</Spacing>
+    <UseKerning>true</UseKerning>
+    <Style>Regular</Style>
+    <DefaultCharacter>*</DefaultCharacter>
+    <CharacterRegions><CharacterRegion><Start>&#32;</Start><End>&#126;</End></CharacterRegion></CharacterRegions>
+  </Asset>
+</XnaContent>
+"""
+
+
+def build_fonts(names):
+    tmp = tempfile.mkdtemp()
+    try:
+        args = [os.environ.get("MGCB", "mgcb"), "/platform:DesktopGL", "/outputDir:" + tmp + "/out",
+                "/intermediateDir:" + tmp + "/obj", "/importer:FontDescriptionImporter", "/processor:FontDescriptionProcessor"]
+        for name in names:
+            src = os.path.join(tmp, "src", name + ".spritefont")
+            os.makedirs(os.path.dirname(src), exist_ok=True)
+            with open(src, "w") as f:
+                f.write(SPRITEFONT % FONTS[name])
+            args.append("/build:" + name + ".spritefont")
+        subprocess.run(args, check=True, cwd=tmp + "/src", stdout=subprocess.DEVNULL)
+        for name in names:
+            os.makedirs(os.path.dirname(os.path.join(HERE, name)), exist_ok=True)
+            shutil.copyfile(os.path.join(tmp, "out", name + ".xnb"), os.path.join(HERE, name + ".xnb"))
+    finally:
+        shutil.rmtree(tmp)
+
+
+# Video lengths in seconds: long enough to see, short enough not to hold anyone up.
+def video(name):
+    seconds = 2 if "/transitions/" in name else 5 if ("intro" in name or "ENDING" in name or "/tutorials/" in name) else 3
+    return xnb("CircuitGame.VideoReader, CircuitGame", i32(seconds * 1000) + struct.pack("<f", 30))
+
+
+# Board sizes the game has board data for (Board.SetBoardData); the tiles sit at x 1..w-3, y 1..h-3.
+SIZES = [(8, 5), (10, 6), (12, 7), (13, 8)]
+
+
+def level_table(count=163):
+    """Each level: cross tiles (type 4) with the source at (1,1), and in the last corner a dead end
+    (type 3) turned away from the circuit (rotation 1 = right), which the player turns back to win.
+    Every third level has a slow basic spider on the top border."""
+    lines = []
+    for n in range(1, count + 1):
+        w, h = SIZES[(n - 1) % len(SIZES)]
+        rows = [[""] * w for _ in range(h)]
+        rows[0][0] = rows[0][w - 1] = rows[h - 1][0] = rows[h - 1][w - 1] = "x"
+        for y in range(1, h - 2):
+            for x in range(1, w - 2):
+                rows[y][x] = "t40b"
+        rows[1][1] = "t40bs"
+        rows[h - 3][w - 3] = "t31b"
+        if n % 3 == 0:
+            rows[0][2] = "s01b100_010_00"
+        lines += ["\t".join(r) for r in rows]
+        lines += ["da\tLevel %d" % n, "db\tEnergize every tile: turn the dead end in the corner back into the circuit.",
+                  "ls\tlife3\tgold500\tsilver300"]
+    return "\n".join(lines) + "\n"
+
+
+def write(name, data):
+    path = os.path.join(HERE, name)
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path, "wb") as f:
+        f.write(data)
+
+
+def main():
+    fonts = []
+    with open(ASSETS) as f:
+        for line in f:
+            if line.startswith("#"):
+                continue
+            kind, name = line.split("\t")[:2]
+            if kind == "Texture2D":
+                write(name + ".xnb", texture())
+            elif kind == "SoundEffect":
+                write(name + ".xnb", sound())
+            elif kind == "Effect":
+                write(name + ".xnb", effect(name))
+            elif kind == "SpriteFont":
+                fonts.append(name)
+            elif kind == "Video":
+                write(name + ".xnb", video(name))
+            elif kind == "List<Level>":
+                write(name + ".txt", level_table().encode())
+                write(name + ".xnb", xnb("QuabeTo.LevelReader, CircuitGame", string(os.path.basename(name) + ".txt")))
+    build_fonts(fonts)
+
+
+if __name__ == "__main__":
+    main()
