@@ -44,7 +44,7 @@ namespace CircuitGame
         private MediaState state = MediaState.Stopped;
         private Texture2D frame;
 
-        public float Volume { get; set; }
+        public float Volume { get; set; } = 1f;
 
         public MediaState State
         {

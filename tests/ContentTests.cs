@@ -23,6 +23,7 @@ namespace CircuitGame.Tests
             List<Level> levels = NewContent().Load<List<Level>>("levels/pL1");
 
             Assert.Equal(163, levels.Count);
+            Assert.All(levels, level => Assert.Single(level.engergyStartTiles));
             Level first = levels[0];
             Assert.Equal(new Vector2(8, 5), first.boardDimension);
             Assert.Equal(10, first.puzzleDescription.levelTiles.Count);
