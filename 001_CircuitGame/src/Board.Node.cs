@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using CircuitGame.HelperRoutines;
 using Microsoft.Xna.Framework.Input;
-using AVNT.Infections;
 
 
 namespace CircuitGame

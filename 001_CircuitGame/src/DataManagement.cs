@@ -1208,7 +1208,7 @@ namespace CircuitGame
             IAsyncResult SaveResult = Result;
             AsyncSaveData ASD = (AsyncSaveData)SaveResult.AsyncState;
 
-            Boolean ReturnValue = ASD.CallbackMethod.EndInvoke(SaveResult);
+            Boolean ReturnValue = ((System.Threading.Tasks.Task<bool>)SaveResult).Result;
 
             TimeSpan SaveTotalTime = DateTime.Now.Subtract(ASD.StartTime);
             if (SaveTotalTime.TotalMilliseconds < SAVE_ICON_MINSHOWTIME)

@@ -3,9 +3,11 @@ using System.Linq;
 using SlimDX.DirectInput;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+// MonoGame's Input namespace has a Joystick and JoystickState of its own.
+using Joystick = SlimDX.DirectInput.Joystick;
+using JoystickState = SlimDX.DirectInput.JoystickState;
 
 using SlimDX;
-using SlimDX.XInput;
 namespace CircuitGame
 {
     /// <summary>

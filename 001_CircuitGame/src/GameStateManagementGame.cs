@@ -203,7 +203,7 @@ namespace CircuitGame
             #region - Exit -
 
             // The Exiting handler stops audio and writes the save data.
-            Exiting += new EventHandler<EventArgs>(GameStateManagementGame_Exiting);
+            Exiting += new EventHandler<ExitingEventArgs>(GameStateManagementGame_Exiting);
 
             #endregion
 
@@ -218,19 +218,14 @@ namespace CircuitGame
 
 
             #region - Window Properties -
-            //need to register the closed event - sadly 
-            System.Windows.Forms.Form form = (System.Windows.Forms.Form)System.Windows.Forms.Form.FromHandle(Window.Handle);
             // A maximize request is turned into a fullscreen toggle in Window_ClientSizeChanged.
-            form.MaximizeBox = true;
+            // The SDL window shows its maximize box only when it can be resized.
+            Window.AllowUserResizing = true;
 
-            form.FormClosing += new System.Windows.Forms.FormClosingEventHandler(GameStateManagementGame_FormClosing);
             // Size changes the game makes itself are told apart by
             // systemInitiatedScreenSizeChange.
             Window.ClientSizeChanged += new EventHandler<EventArgs>(Window_ClientSizeChanged);
             #endregion
-        }
-        void GameStateManagementGame_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
-        {
         }
 
 
@@ -618,11 +613,9 @@ namespace CircuitGame
 
             // Maximizing is undone and replaced by a fullscreen toggle, with the flag set so the
             // resulting ClientSizeChanged returns early.
-            if (((System.Windows.Forms.Form)System.Windows.Forms.Form.FromHandle(Window.Handle)).WindowState ==
-                System.Windows.Forms.FormWindowState.Maximized)
+            if ((InteropWrappers.SDL_GetWindowFlags(Window.Handle) & InteropWrappers.SDL_WINDOW_MAXIMIZED) != 0)
             {
-                ((System.Windows.Forms.Form)System.Windows.Forms.Form.FromHandle(Window.Handle)).WindowState =
-                    System.Windows.Forms.FormWindowState.Normal;
+                InteropWrappers.SDL_RestoreWindow(Window.Handle);
                 systemInitiatedScreenSizeChange = true;
                 graphics.ToggleFullScreen();
                 systemInitiatedScreenSizeChange = false;

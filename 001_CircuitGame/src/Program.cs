@@ -21,15 +21,19 @@ namespace CircuitGame
 				typeof(AssemblyTitleAttribute), false)).Title;
 
 			// Another process with the same name (ordinal, case-sensitive compare) counts as a
-			// running copy. Its window is restored and brought forward, and this copy exits.
+			// running copy. On Windows its window is restored and brought forward (user32 is
+			// Windows only), and this copy exits.
 			Process process = Process.GetProcesses().Where(
 				x =>
 				x.Id != currentProcess.Id && x.ProcessName.Equals(
 				currentProcess.ProcessName, StringComparison.Ordinal)).FirstOrDefault();
 			if (process != null)
 			{
-				InteropWrappers.ShowWindow(process.MainWindowHandle, 9);
-				InteropWrappers.SetForegroundWindow(process.MainWindowHandle);
+				if (OperatingSystem.IsWindows())
+				{
+					InteropWrappers.ShowWindow(process.MainWindowHandle, 9);
+					InteropWrappers.SetForegroundWindow(process.MainWindowHandle);
+				}
 				return;
 			}
 

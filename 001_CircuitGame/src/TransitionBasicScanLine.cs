@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
 using CircuitGame.OtherScreens;
 using System.CodeDom.Compiler;
-using System.Windows.Forms;
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.GameStateData;
 using CircuitGame.GameScreens;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using UdpLibrary;
 using Microsoft.Xna.Framework.Audio;
 using CircuitGame.HelperRoutines;
 using static CircuitGame.HelperRoutines.CommonFileRoutines;

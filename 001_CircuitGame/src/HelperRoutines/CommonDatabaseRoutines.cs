@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Configuration;
 using System.Reflection;
+using System.Threading.Tasks;
 namespace CircuitGame.HelperRoutines
 {
     /// <summary>
@@ -11,12 +12,6 @@ namespace CircuitGame.HelperRoutines
     public static class CommonDatabaseRoutines
     {
         /// <summary>
-        /// Same signature as CheckIsVersionLatest, so that method can run through the delegate's
-        /// BeginInvoke. The bool result is true when no upgrade is flagged.
-        /// </summary>
-        public delegate bool AsyncMethodCaller(out bool isError);
-
-        /// <summary>
         ///  This will be used to make the game start loading and won't blow up because it needs to communicate
         ///  over the network.
         /// </summary>
@@ -24,25 +19,16 @@ namespace CircuitGame.HelperRoutines
         {
             // The check runs on a pool thread, so game loading is not held up while the network
             // call is made.
-            AsyncCallback callback = new AsyncCallback(VersionCheckDone);
-            AsyncMethodCaller caller = new AsyncMethodCaller(CheckIsVersionLatest);
-            bool isError = false;
-            // The delegate itself is passed as the async state so the callback can call EndInvoke
-            // on the same instance. The isError passed here is not the result; the real out value
-            // comes back from EndInvoke.
-            IAsyncResult result = caller.BeginInvoke(out isError, callback, caller);
+            Task.Run(() => VersionCheckDone(CheckIsVersionLatest(out bool isError), isError));
         }
 
         /// <summary>
         /// Runs on the pool thread when the check ends. The update flag is raised only when the
         /// result is false and no error occurred, so a failed lookup never announces an update.
         /// </summary>
-        public static void VersionCheckDone(IAsyncResult result)
+        public static void VersionCheckDone(bool isLatest, bool isError)
         {
-            AsyncMethodCaller caller = (AsyncMethodCaller)result.AsyncState;
-            bool isError = false;
-            // EndInvoke is what retrieves both the return value and the out parameter.
-            if (caller.EndInvoke(out isError, result))
+            if (isLatest)
             {
                 return;
             }

@@ -81,7 +81,7 @@ namespace CircuitGame.HelperRoutines
         public static void OpenWebsite(string url)
         {
             // The shell opens the url with whatever handler the system has for it.
-            System.Diagnostics.Process.Start(url);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
         }
     }
 }

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using CircuitGame.HelperRoutines;
 
-using AVNTNetworking;
 
 namespace CircuitGame.OtherScreens
 {

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Storage;
 using CircuitGame;
 using CircuitGame.GameScreens.BillboardScreens;
 using AVNTSteamWrapper;
-using AVNTServer;
 
 namespace CircuitGame.OtherScreens
 {

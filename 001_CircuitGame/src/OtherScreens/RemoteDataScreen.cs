@@ -376,7 +376,7 @@ namespace CircuitGame.OtherScreens
 
         public static void OpenWebsite(string playerTag)
         {
-            Process.Start("http://feedback.example/BetaSurveys/?playerID="+playerTag);
+            Process.Start(new ProcessStartInfo("http://feedback.example/BetaSurveys/?playerID="+playerTag) { UseShellExecute = true });
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using CircuitGame.CGInterfaces;
-using AlphaVersionNetworkTower.Src;
 
 namespace CircuitGame.GameScreens.BillboardScreens {
     public class COTBillboardMap : AreaMap {
