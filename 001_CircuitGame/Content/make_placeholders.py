@@ -216,6 +216,8 @@ def main():
             elif kind == "List<Level>":
                 write(name + ".txt", level_table().encode())
                 write(name + ".xnb", xnb("QuabeTo.LevelReader, CircuitGame", string(os.path.basename(name) + ".txt")))
+    # Loaded by the game but not in assets.tsv (CircuitGame.GetAssetNameList, ExampleGame).
+    write("tutorials/tutorial_dialog_box_bg.xnb", texture())
     build_fonts(fonts)
 
 
