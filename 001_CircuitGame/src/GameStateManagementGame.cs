@@ -82,7 +82,41 @@ namespace CircuitGame
 
 
             Content.RootDirectory = "Content";
-            string[] cmdLineArgs = Environment.GetCommandLineArgs();
+            ReadSwitches(Environment.GetCommandLineArgs());
+
+            #region - Exit -
+
+            // The Exiting handler stops audio and writes the save data.
+            Exiting += new EventHandler<ExitingEventArgs>(GameStateManagementGame_Exiting);
+
+            #endregion
+
+            // The viewport matches the 1280x720 preferred back buffer and is applied to the device
+            // in Initialize.
+            screenVP = new Viewport(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
+
+            // create the screen manager component.
+            screenManager = new ScreenManager(this);
+            screenManager.graphics = graphics;
+            Components.Add(screenManager);
+
+
+            #region - Window Properties -
+            // A maximize request is turned into a fullscreen toggle in Window_ClientSizeChanged.
+            // The SDL window shows its maximize box only when it can be resized.
+            Window.AllowUserResizing = true;
+
+            // Size changes the game makes itself are told apart by
+            // systemInitiatedScreenSizeChange.
+            Window.ClientSizeChanged += new EventHandler<EventArgs>(Window_ClientSizeChanged);
+            #endregion
+        }
+
+        /// <summary>
+        /// Reads the command-line switches; the program's own name comes first and is skipped.
+        /// </summary>
+        internal void ReadSwitches(string[] cmdLineArgs)
+        {
             if ((cmdLineArgs != null) && (cmdLineArgs.Length > 1))
             {
                 // Arguments are read as switch/value pairs, so the loop steps by two and the value
@@ -199,33 +233,6 @@ namespace CircuitGame
                     }
                 }
             }
-
-            #region - Exit -
-
-            // The Exiting handler stops audio and writes the save data.
-            Exiting += new EventHandler<ExitingEventArgs>(GameStateManagementGame_Exiting);
-
-            #endregion
-
-            // The viewport matches the 1280x720 preferred back buffer and is applied to the device
-            // in Initialize.
-            screenVP = new Viewport(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
-
-            // create the screen manager component.
-            screenManager = new ScreenManager(this);
-            screenManager.graphics = graphics;
-            Components.Add(screenManager);
-
-
-            #region - Window Properties -
-            // A maximize request is turned into a fullscreen toggle in Window_ClientSizeChanged.
-            // The SDL window shows its maximize box only when it can be resized.
-            Window.AllowUserResizing = true;
-
-            // Size changes the game makes itself are told apart by
-            // systemInitiatedScreenSizeChange.
-            Window.ClientSizeChanged += new EventHandler<EventArgs>(Window_ClientSizeChanged);
-            #endregion
         }
 
 

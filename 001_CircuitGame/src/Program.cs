@@ -51,11 +51,11 @@ namespace CircuitGame
                     string appPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     if (!string.IsNullOrEmpty(appPath))
                     {
-                        appPath += "\\aVirusNamedTom";
+                        appPath = Path.Combine(appPath, "aVirusNamedTom");
                         if (!System.IO.Directory.Exists(appPath))
                             System.IO.Directory.CreateDirectory(appPath);
 
-                        appPath += "\\aVirusNamedTom_error.log";
+                        appPath = Path.Combine(appPath, "aVirusNamedTom_error.log");
                         System.IO.FileStream errorLogStream = System.IO.File.Open(appPath, FileMode.Append);
                         StreamWriter errorLogFile = new StreamWriter(errorLogStream);
                         errorLogFile.WriteLine(DateTime.Now.ToString());

@@ -298,6 +298,11 @@ namespace CircuitGame.HelperRoutines
                 {
                     return textureDict[path];
                 }
+                else if (queuedAssetDict.Values.Any(group => group.assetPathQueue.Contains(path)))
+                {
+                    // Still waiting in a queue (e.g. with the loading screen off): loaded now.
+                    return GetOrLoadTexture(path);
+                }
                 else
                 {
                     return null;
@@ -327,6 +332,9 @@ namespace CircuitGame.HelperRoutines
                     textureDict.Remove(path);
                     return tex;
                 }
+                // Still waiting in a queue: loaded now and, as asked, not kept.
+                if (queuedAssetDict.Values.Any(group => group.assetPathQueue.Contains(path)))
+                    return screenManager.Content.Load<Texture2D>(path);
 
                 return null;
             }
