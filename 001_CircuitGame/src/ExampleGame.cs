@@ -310,7 +310,9 @@ namespace CircuitGame
             else
             {
                 // With the tutorial off, go straight to the main match; only DemoTutorial passes
-                // on the controlling player.
+                // on the controlling player. This screen is not in the manager's list yet, so the
+                // loading screen cannot exit it: it leaves by itself, or the load would wait forever.
+                IsExiting = true;
                 switch (exampleType)
                 {
                     case ExampleGameType.DemoTutorial:
