@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework.Storage
 {
     public sealed class StorageDevice
     {
-        public static string RootPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CircuitGame");
+        public static string RootPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "CircuitGame");
 
         public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
         {

@@ -34,8 +34,8 @@ namespace CircuitGame.Tests
             Assert.Equal(1, corner.initialRotation);
             Assert.Empty(first.puzzleDescription.levelSpiders);
             Assert.Equal(3, first.numLivesTotal);
-            Assert.Equal(500, first.goldenEnergy);
-            Assert.Equal(300, first.silverEnergy);
+            Assert.Equal(200, first.goldenEnergy);
+            Assert.Equal(150, first.silverEnergy);
             Assert.Equal("Level 1", first.descriptionA[0]);
 
             SpiderData spider = Assert.Single(levels[2].puzzleDescription.levelSpiders);

@@ -170,7 +170,8 @@ SIZES = [(8, 5), (10, 6), (12, 7), (13, 8)]
 def level_table(count=163):
     """Each level: cross tiles (type 4) with the source at (1,1), and in the last corner a dead end
     (type 3) turned away from the circuit (rotation 1 = right), which the player turns back to win.
-    Every third level has a slow basic spider on the top border."""
+    Every third level has a slow basic spider on the top border. The score is the energy left of
+    the 250 the bar starts with, so gold (200) and silver (150) are within reach."""
     lines = []
     for n in range(1, count + 1):
         w, h = SIZES[(n - 1) % len(SIZES)]
@@ -185,7 +186,7 @@ def level_table(count=163):
             rows[0][2] = "s01b100_010_00"
         lines += ["\t".join(r) for r in rows]
         lines += ["da\tLevel %d" % n, "db\tEnergize every tile: turn the dead end in the corner back into the circuit.",
-                  "ls\tlife3\tgold500\tsilver300"]
+                  "ls\tlife3\tgold200\tsilver150"]
     return "\n".join(lines) + "\n"
 
 

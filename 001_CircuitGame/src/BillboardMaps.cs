@@ -31,6 +31,8 @@ namespace CircuitGame
         public BillboardMap(Area ID)
         {
             this.ID = ID;
+            // The first area is open from the start (a progress reset keeps it open, DataManagement).
+            IsEnabled = ID == Area.AreaOne;
             MapNodes = new Dictionary<int, IBillboardMapNode>();
             States = new NameValuePairData();
         }
