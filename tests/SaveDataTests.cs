@@ -13,6 +13,7 @@ namespace CircuitGame.Tests
         public void StorageContainerWritesReadsAndDeletesASlotFileTheWayStoredDataDoes()
         {
             string root = Path.Combine(Path.GetTempPath(), "CircuitGameStorageTest" + Guid.NewGuid().ToString("N"));
+            string gameRoot = StorageDevice.RootPath;
             StorageDevice.RootPath = root;
             try
             {
@@ -54,6 +55,7 @@ namespace CircuitGame.Tests
             }
             finally
             {
+                StorageDevice.RootPath = gameRoot;
                 if (Directory.Exists(root))
                 {
                     Directory.Delete(root, true);

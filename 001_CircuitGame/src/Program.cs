@@ -48,7 +48,7 @@ namespace CircuitGame
                 {
                     // Crashes are appended to a log under the user's Personal folder, each entry
                     // with a timestamp, the exception and a blank line.
-                    string appPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                    string appPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
                     if (!string.IsNullOrEmpty(appPath))
                     {
                         appPath = Path.Combine(appPath, "aVirusNamedTom");
