@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.HelperRoutines;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace CircuitGame.Tests
@@ -221,6 +223,72 @@ namespace CircuitGame.Tests
                     GlobalSettings.isStoryMode = false;
                     GlobalSettings.currentCampaignType = campaign;
                     DataManagement.CurrentGameData.StoryDataDict = story;
+                });
+                BackToMainMenu();
+            }
+        }
+
+        [Fact]
+        public void SkipLevelInThePauseSkipsTheLevelSpendsTheTokenAndUndimsTheMusic()
+        {
+            BackToMainMenu();
+            CampaignTypeEnum campaign = GlobalSettings.currentCampaignType;
+            AreaMapData map = null;
+            try
+            {
+                // A new profile with a token earned, area one's first level started as its schematic starts it.
+                runner.Do(() =>
+                {
+                    StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
+                    DataManagement.Initialize(true);
+                    GlobalSettings.GetInstance().activePlayers.Clear();
+                    GlobalSettings.GetInstance().activePlayers.AddPlayer(0);
+                    GlobalSettings.currentCampaignType = CampaignTypeEnum.SinglePlayerCampaign;
+                    GlobalSettings.isStoryMode = true;
+                    map = AreaMapData.GetInstance();
+                    map.InitializeWorldMap();
+                    new DOFBillboardMap(ScreenManager.GetInstance(), Area.AreaOne).LoadContent();
+                    map.activatedNode = map.areaNodes[Area.AreaOne][0];
+                    map.awardSkipTokens(1);
+                    GlobalSettings.GetInstance().updateLevelSettings(map.activatedNode.levelNumberToLoad, GlobalSettings.gameMode);
+                    LoadingScreen.Load(ScreenManager.GetInstance(), true, PlayerIndex.One, new EliminationRoomGame());
+                });
+                Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame, 3000), "the level never started");
+
+                PauseMenuScreen pause = Pause((EliminationRoomGame)runner.Top);
+                Assert.True(GameAudio.volumeDimmed);
+                runner.Do(() => pause.MenuEntries.First(e => e.Text == "Skip Level (1)").OnSelectEntry(PlayerIndex.One));
+                Assert.True(runner.RunUntil(() => runner.Top is MessageBoxScreen, 300));
+                MessageBoxScreen box = (MessageBoxScreen)runner.Top;
+                // Enter on the box, as InputState reads it.
+                runner.Do(() =>
+                {
+                    InputState input = InputState.GetInstance();
+                    for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
+                    {
+                        input.LastKeyboardStates[i] = new KeyboardState();
+                        input.CurrentKeyboardStates[i] = new KeyboardState(Keys.Enter);
+                    }
+                    box.HandleInput(input);
+                    for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
+                        input.CurrentKeyboardStates[i] = new KeyboardState();
+                });
+                Assert.True(runner.RunUntil(() => runner.Top is BillboardManager && !runner.Screens.OfType<CircuitGame>().Any(), 3000), "no schematic after the skip");
+                Assert.Equal(0, runner.Do(() => map.SkipTokens));
+                Assert.True(runner.Do(() => map.areaNodes[Area.AreaOne][0].isSkipped && !map.areaNodes[Area.AreaOne][1].isLocked));
+                // The music comes back to its full volume, as on the pause's other ways out.
+                Assert.False(GameAudio.volumeDimmed);
+            }
+            finally
+            {
+                runner.Do(() =>
+                {
+                    GlobalSettings.isStoryMode = false;
+                    GlobalSettings.currentCampaignType = campaign;
+                    GameAudio.undimVoulme();
+                    StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
+                    DataManagement.Initialize(true);
+                    CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance());
                 });
                 BackToMainMenu();
             }

@@ -262,8 +262,7 @@ namespace CircuitGame
                 {
                     mapData.skipAreaNode(mapData.activatedNode);
                     GameAudio.StopAllSFX();
-                    // The volume is not undimmed on this path, unlike the other exits to the
-                    // schematic.
+                    GameAudio.undimVoulme();
                     LoadingScreen.Load(ScreenManager, true, null, BillboardManager.GetInstance());
                 };
             }
