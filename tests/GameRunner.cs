@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
@@ -75,6 +76,40 @@ namespace CircuitGame.Tests
                 Do(() => Game.RunOneFrame());
             }
             return Do(condition);
+        }
+
+        /// <summary>
+        /// One new press of the keys on every keyboard slot, handled by the screen's own input
+        /// handler as ScreenManager does (ScreenManager re-reads the real keyboard every frame);
+        /// the states are left released for the next frame.
+        /// </summary>
+        public void Press(GameScreen screen, params Keys[] keys)
+        {
+            Do(() =>
+            {
+                InputState input = InputState.GetInstance();
+                for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
+                {
+                    input.LastKeyboardStates[i] = new KeyboardState();
+                    input.CurrentKeyboardStates[i] = new KeyboardState(keys);
+                }
+                screen.HandleInput(input);
+                for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
+                {
+                    input.LastKeyboardStates[i] = new KeyboardState(keys);
+                    input.CurrentKeyboardStates[i] = new KeyboardState();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Deletes the save slot and builds a new profile, as the main menu's wipe combination
+        /// does. Call it on the game's thread.
+        /// </summary>
+        public static void NewProfile()
+        {
+            StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
+            DataManagement.Initialize(true);
         }
 
         public void RunFrames(int frames)

@@ -239,8 +239,7 @@ namespace CircuitGame.Tests
                 // A new profile with a token earned, area one's first level started as its schematic starts it.
                 runner.Do(() =>
                 {
-                    StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
-                    DataManagement.Initialize(true);
+                    GameRunner.NewProfile();
                     GlobalSettings.GetInstance().activePlayers.Clear();
                     GlobalSettings.GetInstance().activePlayers.AddPlayer(0);
                     GlobalSettings.currentCampaignType = CampaignTypeEnum.SinglePlayerCampaign;
@@ -261,18 +260,7 @@ namespace CircuitGame.Tests
                 Assert.True(runner.RunUntil(() => runner.Top is MessageBoxScreen, 300));
                 MessageBoxScreen box = (MessageBoxScreen)runner.Top;
                 // Enter on the box, as InputState reads it.
-                runner.Do(() =>
-                {
-                    InputState input = InputState.GetInstance();
-                    for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
-                    {
-                        input.LastKeyboardStates[i] = new KeyboardState();
-                        input.CurrentKeyboardStates[i] = new KeyboardState(Keys.Enter);
-                    }
-                    box.HandleInput(input);
-                    for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
-                        input.CurrentKeyboardStates[i] = new KeyboardState();
-                });
+                runner.Press(box, Keys.Enter);
                 Assert.True(runner.RunUntil(() => runner.Top is BillboardManager && !runner.Screens.OfType<CircuitGame>().Any(), 3000), "no schematic after the skip");
                 Assert.Equal(0, runner.Do(() => map.SkipTokens));
                 Assert.True(runner.Do(() => map.areaNodes[Area.AreaOne][0].isSkipped && !map.areaNodes[Area.AreaOne][1].isLocked));
@@ -286,8 +274,7 @@ namespace CircuitGame.Tests
                     GlobalSettings.isStoryMode = false;
                     GlobalSettings.currentCampaignType = campaign;
                     GameAudio.undimVoulme();
-                    StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
-                    DataManagement.Initialize(true);
+                    GameRunner.NewProfile();
                     CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance());
                 });
                 BackToMainMenu();

@@ -39,18 +39,8 @@ namespace CircuitGame.Tests
             Assert.False(runner.Do(() => menu.IsScreenActive));
 
             // Enter, newly pressed on the keyboards, as InputState has read it this frame.
-            runner.Do(() =>
-            {
-                InputState input = InputState.GetInstance();
-                for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
-                {
-                    input.LastKeyboardStates[i] = new KeyboardState();
-                    input.CurrentKeyboardStates[i] = new KeyboardState(Keys.Enter);
-                }
-                box.HandleInput(input);
-                for (int i = 0; i < input.CurrentKeyboardStates.Length; i++)
-                    input.CurrentKeyboardStates[i] = new KeyboardState();
-            });
+
+            runner.Press(box, Keys.Enter);
             Assert.True(accepted);
             Assert.True(runner.Do(() => box.IsExiting && runner.Screens.Contains(box)));
             runner.RunFrames(1);

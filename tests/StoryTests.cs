@@ -44,7 +44,7 @@ namespace CircuitGame.Tests
         {
             runner.Do(() => { foreach (MessageBoxScreen box in runner.Screens.OfType<MessageBoxScreen>()) box.ExitScreen(); });
             Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen, 600));
-            runner.Do(() => { StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber); DataManagement.Initialize(true); });
+            runner.Do(GameRunner.NewProfile);
         }
 
         private NodeState Node(int index)
@@ -208,7 +208,7 @@ namespace CircuitGame.Tests
 
             // the schematic would tell of the token next; this test never opens it
             runner.Do(() => { map.skipTokenEarnedMessageReady = map.skipTokenEarnedBackMessageReady = false; });
-            runner.Do(() => { StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber); DataManagement.Initialize(true); });
+            runner.Do(GameRunner.NewProfile);
         }
     }
 }

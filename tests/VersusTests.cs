@@ -22,27 +22,10 @@ namespace CircuitGame.Tests
             this.runner = runner;
         }
 
-        /// <summary>
-        /// One new press of the keys on every keyboard slot, handled by the top screen's own input
-        /// handler as ScreenManager does; the states are left released for the next frame.
-        /// </summary>
+        /// <summary>One new press of the keys, handled by the top screen, then two frames.</summary>
         private void Press(params Keys[] keys)
         {
-            runner.Do(() =>
-            {
-                InputState input = InputState.GetInstance();
-                for (int i = 0; i < 4; i++)
-                {
-                    input.LastKeyboardStates[i] = new KeyboardState();
-                    input.CurrentKeyboardStates[i] = new KeyboardState(keys);
-                }
-                runner.Top.HandleInput(input);
-                for (int i = 0; i < 4; i++)
-                {
-                    input.LastKeyboardStates[i] = new KeyboardState(keys);
-                    input.CurrentKeyboardStates[i] = new KeyboardState();
-                }
-            });
+            runner.Press(runner.Top, keys);
             runner.RunFrames(2);
         }
 
