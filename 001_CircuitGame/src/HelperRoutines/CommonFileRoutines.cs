@@ -298,7 +298,7 @@ namespace CircuitGame.HelperRoutines
                 {
                     return textureDict[path];
                 }
-                else if (queuedAssetDict.Values.Any(group => group.assetPathQueue.Contains(path)))
+                else if (IsQueued(path))
                 {
                     // Still waiting in a queue (e.g. with the loading screen off): loaded now.
                     return GetOrLoadTexture(path);
@@ -307,6 +307,12 @@ namespace CircuitGame.HelperRoutines
                 {
                     return null;
                 }
+            }
+
+            // True while the path waits in a load queue (e.g. with the loading screen off).
+            private static bool IsQueued(string path)
+            {
+                return queuedAssetDict.Values.Any(group => group.assetPathQueue.Contains(path));
             }
 
             public static Texture2D GetOrLoadTexture(string path)
@@ -333,7 +339,7 @@ namespace CircuitGame.HelperRoutines
                     return tex;
                 }
                 // Still waiting in a queue: loaded now and, as asked, not kept.
-                if (queuedAssetDict.Values.Any(group => group.assetPathQueue.Contains(path)))
+                if (IsQueued(path))
                     return screenManager.Content.Load<Texture2D>(path);
 
                 return null;
