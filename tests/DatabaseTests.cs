@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
+using System.Xml.Linq;
 using CircuitGame.HelperRoutines;
 using CircuitGame.OtherScreens;
 using MySql.Data.MySqlClient;
@@ -47,18 +49,23 @@ namespace CircuitGame.Tests
         [Fact]
         public void SendErrorAddsANewPlayerOnceAndFilesEveryMessageUnderIt()
         {
-            string first = "first " + Guid.NewGuid(), second = "second " + Guid.NewGuid();
-            runner.Do(() => RemoteDataScreen.SendError(first, "trace"));
-            List<object[]> found = Sql("SELECT p.PlayerID, p.PlayerTag FROM ErrorMessages e JOIN PlayerInfo p ON p.PlayerID = e.PlayerID WHERE e.Message = @v", first);
+            // A real crash's message and stack trace, as Program.Main sends them: the filler scores
+            // missing from a folder, read from deep inside a call chain.
+            Exception crash = Record.Exception(() => LoadFillerScoresFrom(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), 30));
+            string first = crash.Message, second = "second " + Guid.NewGuid(), trace = crash.StackTrace;
+            Assert.True(trace.Length > 2000);
+            runner.Do(() => RemoteDataScreen.SendError(first, trace));
+            List<object[]> found = Sql("SELECT p.PlayerID, p.PlayerTag, e.StackTrace FROM ErrorMessages e JOIN PlayerInfo p ON p.PlayerID = e.PlayerID WHERE e.Message = @v", first);
             Assert.Single(found);
+            Assert.Equal(trace, found[0][2]);
             // This machine's player is taken out, so the next report comes from a new player.
             int oldId = Convert.ToInt32(found[0][0]);
             string tag = (string)found[0][1];
             Sql("DELETE FROM ErrorMessages WHERE PlayerID = @v; DELETE FROM PlayerInfo WHERE PlayerID = @v", oldId);
             try
             {
-                runner.Do(() => RemoteDataScreen.SendError(first, "trace"));
-                runner.Do(() => RemoteDataScreen.SendError(second, "trace"));
+                runner.Do(() => RemoteDataScreen.SendError(first, trace));
+                runner.Do(() => RemoteDataScreen.SendError(second, trace));
                 List<object[]> players = Sql("SELECT PlayerID FROM PlayerInfo WHERE PlayerTag = @v", tag);
                 Assert.Single(players);
                 Assert.NotEqual(oldId, Convert.ToInt32(players[0][0]));
@@ -69,6 +76,14 @@ namespace CircuitGame.Tests
             {
                 Sql("DELETE FROM ErrorMessages WHERE PlayerID IN (SELECT PlayerID FROM PlayerInfo WHERE PlayerTag = @v); DELETE FROM PlayerInfo WHERE PlayerTag = @v", tag);
             }
+        }
+
+        private static void LoadFillerScoresFrom(string folder, int depth)
+        {
+            if (depth == 0)
+                XDocument.Load(Path.Combine(folder, "XML/FillerGameScores.xml"));
+            else
+                LoadFillerScoresFrom(folder, depth - 1);
         }
 
         // Runs SQL with one parameter @v as the report's user, on the database the game's config names.

@@ -24,8 +24,8 @@ CREATE TABLE IF NOT EXISTS ClientData (
 CREATE TABLE IF NOT EXISTS ErrorMessages (
     ErrorID INT AUTO_INCREMENT PRIMARY KEY,
     PlayerID INT NOT NULL,
-    Message VARCHAR(255),
-    StackTrace VARCHAR(2000)
+    Message TEXT,
+    StackTrace TEXT
 );
 
 DELIMITER //
@@ -39,7 +39,7 @@ BEGIN
     SET PlaterID = LAST_INSERT_ID();
 END//
 
-CREATE OR REPLACE PROCEDURE ins_ErrorMessage(IN PlayerID INT, IN Message VARCHAR(255), IN StackTrace VARCHAR(2000))
+CREATE OR REPLACE PROCEDURE ins_ErrorMessage(IN PlayerID INT, IN Message TEXT, IN StackTrace TEXT)
     INSERT INTO ErrorMessages (PlayerID, Message, StackTrace) VALUES (PlayerID, Message, StackTrace)//
 
 CREATE OR REPLACE PROCEDURE ins_ClientData(IN PlayerTagArg VARCHAR(255), IN data BLOB)
