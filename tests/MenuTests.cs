@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using CircuitGame.GameScreens.BillboardScreens;
 using CircuitGame.HelperRoutines;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -38,6 +40,14 @@ namespace CircuitGame.Tests
             try
             {
                 runner.Do(() => options.MenuEntries[0].OnDecrement(PlayerIndex.One));
+                // The Music category plays at the new volume at once.
+                float[] music = runner.Do(() => (float[])typeof(AudioCategory).GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameAudio.engine.GetCategory("Music")));
+                Assert.Equal(before - 0.1f, music[0], 3);
+                // The sound volume next: its step plays the menu's select sound again (a repeat within
+                // 1/30 s is dropped) and sets the master volume in the same frame.
+                Thread.Sleep(50);
+                runner.Do(() => options.MenuEntries[1].OnDecrement(PlayerIndex.One));
+                runner.Do(() => options.MenuEntries[1].OnIncrement(PlayerIndex.One));
                 runner.Do(() => Cancel(options));
                 Assert.True(runner.RunUntil(() => !runner.Screens.OfType<OptionsMenuScreen>().Any(), 300));
                 Assert.True(runner.RunUntil(() => SavedOption("musicVolume") is float saved && Math.Abs(saved - (before - 0.1f)) < 0.001f, 300),
@@ -292,9 +302,7 @@ namespace CircuitGame.Tests
 
         private MainMenuScreen BackToMainMenu()
         {
-            // The main menu's first update may still add the box saying sound is off.
             runner.RunFrames(2);
-            runner.Do(() => { foreach (MessageBoxScreen box in runner.Screens.OfType<MessageBoxScreen>()) box.ExitScreen(); });
             // A test that failed in a level leaves it there.
             if (runner.Do(() => runner.Screens.OfType<CircuitGame>().Any()))
                 runner.Do(() => CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance()));

@@ -21,9 +21,10 @@ namespace CircuitGame.Tests
         [Fact]
         public void TheGameStartsOnTheMainMenuWithItsFiveEntries()
         {
-            // The missing XACT files switch audio off, and the game says so in a box over the menu.
-            runner.Do(() => { foreach (MessageBoxScreen box in runner.Screens.OfType<MessageBoxScreen>()) box.ExitScreen(); });
+            // The XACT placeholders load, so audio stays on and no sound box comes up over the menu.
             Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen, 600));
+            Assert.True(runner.Do(() => GameAudio.AudioEnabled && GameAudio.IsInitialized()));
+            Assert.Empty(runner.Do(() => runner.Screens.OfType<MessageBoxScreen>().ToArray()));
 
             string[] entries = runner.Do(() => ((MainMenuScreen)runner.Top).MenuEntries.Select(e => e.Text).ToArray());
             Assert.Equal(new[] { "Single Player Story", "Cooperative Story", "vs. Battle", "Options", "Extras" }, entries);

@@ -116,6 +116,11 @@ namespace CircuitGame.Tests
                 }
             }
             Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame, 600));
+            // its music loops: one of the tracks the node's music category picks from is still playing
+            runner.RunFrames(60);
+            BGMtracks[] levelTracks = { BGMtracks.BGMstage_puzzle1, BGMtracks.BGMstage_puzzle2, BGMtracks.BGMMindGames, BGMtracks.BGMBadvoca,
+                BGMtracks.BGM130LittleViruses, BGMtracks.BGMstage_dexterity1, BGMtracks.BGMstage_dexterity2 };
+            Assert.True(runner.Do(() => levelTracks.Any(GameAudio.IsBGMPlaying)), "the level's music is not playing");
 
             // losing: the energy runs out, the failure screen comes up, and retry starts the level again
             EliminationRoomGame lost = (EliminationRoomGame)runner.Top;

@@ -4,7 +4,7 @@ the repository), and the plain level table levels/pL1.
 
     python3 make_placeholders.py [path/to/assets.tsv]     (default: ../shared/assets.tsv beside the repository)
 
-Every name in assets.tsv (but the XACT Audio files) gets an .xnb for MonoGame 3.8 DesktopGL:
+Every name in assets.tsv gets an .xnb for MonoGame 3.8 DesktopGL, but the XACT files (XACT below):
   Texture2D    a 1x1 transparent image
   SoundEffect  50 ms of 16-bit mono silence
   Effect       MGFX v10 for OpenGL: one sprite pass-through pixel shader (texture * vertex colour), with the
@@ -13,8 +13,11 @@ Every name in assets.tsv (but the XACT Audio files) gets an .xnb for MonoGame 3.
                dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path /tmp/mgcb; MGCB=/tmp/mgcb/mgcb
   Video        a tiny .xnb read by stubs/Video.cs (duration in ms, frames per second): a blank video
   List<Level>  levels/pL1.xnb naming levels/pL1.txt, read by QuabeTo.LevelReader with Level.InitializeFromFile
+  XACT         the files MonoGame's AudioEngine, WaveBank and SoundBank read: global settings with the categories
+               Music and Sounds; each wave bank one 50 ms silence; each sound bank a cue for every name that
+               GameAudio.Initialize assigns, playing that silence (the music cues and the level pulse in a loop)
 """
-import os, shutil, struct, subprocess, sys, tempfile, zlib
+import os, re, shutil, struct, subprocess, sys, tempfile, zlib
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 ASSETS = sys.argv[1] if len(sys.argv) > 1 else os.path.join(HERE, "..", "..", "..", "shared", "assets.tsv")
@@ -190,6 +193,75 @@ def level_table(count=163):
     return "\n".join(lines) + "\n"
 
 
+# XACT: the layouts of XNA 4.0's XACT 3 files (settings 42, wave bank 46, sound bank 43), as MonoGame reads them.
+VOLUME_0DB = 0xB4
+# The sounds are authored at -6.2 dB (x0.49): the game turns its categories up to 2 (+6 dB), and MonoGame throws
+# when SoundEffect.MasterVolume is set while a sound it took back from XACT still holds a volume over 1.
+SOUND_VOLUME = 0x7E
+CATEGORIES = ["Music", "Sounds"]
+BANKS = {  # sound bank: (its wave bank, the category of its sounds, the assignments it holds in GameAudio.cs)
+    "Audio/BGMbank.xsb": ("BGMwaves", 0, "BGMassignments"),
+    "Audio/SFXbank.xsb": ("SFXwaves", 1, "SFXassignments"),
+}
+LOOPED = {"energyflowing2PCM"}  # SFXtracks.REPEATINGpulse; every music cue loops too
+
+
+def xact_settings():
+    names = b"".join(c.encode() + b"\0" for c in CATEGORIES)
+    cats = b"".join(struct.pack("<BHHBHBB", 0xFF, 0, 0, 0, 0xFFFF, VOLUME_0DB, 0x03 if c == "Music" else 0x02)
+                    for c in CATEGORIES)
+    head = 77                                       # no variables, RPC curves or DSP presets
+    offsets = [head, head + len(cats), 0, 0, 0, 0, head + len(cats), head + len(cats) + len(names), 0, 0, 0]
+    return (b"XGSF" + struct.pack("<HHHIIB", 46, 42, 0, 0, 0, 1) + struct.pack("<7H", len(CATEGORIES), 0, 0, 0, 0, 0, 0)
+            + struct.pack("<11I", *offsets) + cats + names)
+
+
+def xact_wave_bank(name, rate=22050, ms=50):
+    samples = rate * ms // 1000
+    data = bytes(samples * 2)                       # 16-bit mono PCM silence
+    fmt = 0 | 1 << 2 | rate << 5 | 2 << 23 | 1 << 31  # PCM, 1 channel, rate, block align 2, 16 bits
+    bank = struct.pack("<ii", 0, 1) + name.encode().ljust(64, b"\0") + struct.pack("<iiiiq", 24, 64, 4, 0, 0)
+    entry = struct.pack("<IIiiii", samples << 4, fmt, 0, len(data), 0, 0)
+    meta, waves = 52 + len(bank), 52 + len(bank) + len(entry)
+    segments = [(52, len(bank)), (meta, len(entry)), (0, 0), (0, 0), (waves, len(data))]
+    return b"WBND" + struct.pack("<ii", 46, 44) + b"".join(struct.pack("<ii", *sg) for sg in segments) + bank + entry + data
+
+
+def xact_sound_bank(name, source):
+    wave_bank, category, assignments = BANKS[name]
+    cues = sorted(set(re.findall(assignments + r'\.Add\(\s*\w+\.\w+,\s*"([^"]+)"', source)))
+    cue_names = b"".join(c.encode() + b"\0" for c in cues)
+    head = 74 + 64                                  # header, then the bank's own name
+    bank_names = head
+    simple_cues = bank_names + 64
+    sounds = simple_cues + 5 * len(cues)
+    table, body = b"", b""
+    for cue in cues:
+        offset = sounds + len(body)
+        table += struct.pack("<BI", 0x04, offset)
+        if category == 0 or cue in LOOPED:          # a complex sound: one clip, one play-wave event looping forever
+            clip = offset + 10 + 9
+            body += struct.pack("<BHBhBHB", 0x01, category, SOUND_VOLUME, 0, 0, 10, 1)
+            body += struct.pack("<BIHH", VOLUME_0DB, clip, 0, 0)
+            body += struct.pack("<BIHBBHBBHH", 1, 1, 0, 0, 0, 0, 0, 255, 0, 0)
+        else:                                       # a simple sound: wave 0 of wave bank 0
+            body += struct.pack("<BHBhBHHB", 0x00, category, SOUND_VOLUME, 0, 0, 12, 0, 0)
+    names_at = sounds + len(body)
+    header = (b"SDBK" + struct.pack("<HHHIIB", 46, 43, 0, 0, 0, 1)
+              + struct.pack("<HHHHBHHH", len(cues), 0, 0, len(cues), 1, len(cues), len(cue_names), 0)
+              + struct.pack("<10I", simple_cues, 0, names_at, 0, 0, 0, bank_names, 0, 0, sounds))
+    return header + name.split("/")[-1][:-4].encode().ljust(64, b"\0") + wave_bank.encode().ljust(64, b"\0") + table + body + cue_names
+
+
+def xact(name):
+    if name.endswith(".xgs"):
+        return xact_settings()
+    if name.endswith(".xwb"):
+        return xact_wave_bank(name.split("/")[-1][:-4])
+    with open(os.path.join(HERE, "..", "src", "GameAudio.cs")) as f:
+        return xact_sound_bank(name, f.read())
+
+
 def write(name, data):
     path = os.path.join(HERE, name)
     os.makedirs(os.path.dirname(path), exist_ok=True)
@@ -214,6 +286,8 @@ def main():
                 fonts.append(name)
             elif kind == "Video":
                 write(name + ".xnb", video(name))
+            elif kind == "XACT file":
+                write(name, xact(name))
             elif kind == "List<Level>":
                 write(name + ".txt", level_table().encode())
                 write(name + ".xnb", xnb("QuabeTo.LevelReader, CircuitGame", string(os.path.basename(name) + ".txt")))

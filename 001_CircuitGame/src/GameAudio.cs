@@ -960,9 +960,8 @@ namespace CircuitGame
         {
             if (AudioEnabled)
             {
-                // GetCue returns a new, unplayed cue, not the one PlayBGM started.
-                Cue chkCue = BGM.GetCue(BGMassignments[BGMtrack]);
-                return chkCue.IsPlaying;
+                // The cue PlayBGM started; GetCue would return a new, unplayed one.
+                return ((currentlevelBGM != null) && (currentlevelBGM.Name == BGMassignments[BGMtrack]) && currentlevelBGM.IsPlaying);
             }
             else
                 return false;
