@@ -17,12 +17,7 @@ namespace CircuitGame.Tests
         [Fact]
         public void AMessageBoxOverTheMenuTransitionsOnTakesEnterExitsAndIsRemoved()
         {
-            // The box saying sound is off may still come up over the menu: close it whenever it is there.
-            Assert.True(runner.RunUntil(() =>
-            {
-                foreach (MessageBoxScreen old in runner.Screens.OfType<MessageBoxScreen>()) old.ExitScreen();
-                return runner.Top is MainMenuScreen && runner.Top.ScreenState == ScreenState.Active;
-            }, 600));
+            Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen && runner.Top.ScreenState == ScreenState.Active, 600));
             GameScreen menu = runner.Top;
 
             MessageBoxScreen box = new MessageBoxScreen("Test", true);
