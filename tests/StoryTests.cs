@@ -42,7 +42,6 @@ namespace CircuitGame.Tests
         // A new profile, as the main menu's delete-save combination makes it.
         private void NewProfile()
         {
-            runner.Do(() => { foreach (MessageBoxScreen box in runner.Screens.OfType<MessageBoxScreen>()) box.ExitScreen(); });
             Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen, 600));
             runner.Do(GameRunner.NewProfile);
         }

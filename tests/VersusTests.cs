@@ -36,12 +36,7 @@ namespace CircuitGame.Tests
 
         private void ToMainMenu()
         {
-            // The sound warning box comes up on the main menu's first update.
-            Assert.True(runner.RunUntil(() =>
-            {
-                foreach (MessageBoxScreen box in runner.Screens.OfType<MessageBoxScreen>()) box.ExitScreen();
-                return TopIs<MainMenuScreen>() && runner.Top.ScreenState == ScreenState.Active;
-            }, 900));
+            Assert.True(runner.RunUntil(() => TopIs<MainMenuScreen>() && runner.Top.ScreenState == ScreenState.Active, 900));
         }
 
         private void SelectMainMenuEntry(string text)
