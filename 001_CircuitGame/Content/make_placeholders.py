@@ -227,12 +227,11 @@ def xact_wave_bank(name, rate=22050, ms=50):
     return b"WBND" + struct.pack("<ii", 46, 44) + b"".join(struct.pack("<ii", *sg) for sg in segments) + bank + entry + data
 
 
-def xact_sound_bank(name, source):
+def xact_sound_bank(name, bank_name, source):
     wave_bank, category, assignments = BANKS[name]
     cues = sorted(set(re.findall(assignments + r'\.Add\(\s*\w+\.\w+,\s*"([^"]+)"', source)))
     cue_names = b"".join(c.encode() + b"\0" for c in cues)
-    head = 74 + 64                                  # header, then the bank's own name
-    bank_names = head
+    bank_names = 74 + 64                            # header, then the bank's own name
     simple_cues = bank_names + 64
     sounds = simple_cues + 5 * len(cues)
     table, body = b"", b""
@@ -250,16 +249,17 @@ def xact_sound_bank(name, source):
     header = (b"SDBK" + struct.pack("<HHHIIB", 46, 43, 0, 0, 0, 1)
               + struct.pack("<HHHHBHHH", len(cues), 0, 0, len(cues), 1, len(cues), len(cue_names), 0)
               + struct.pack("<10I", simple_cues, 0, names_at, 0, 0, 0, bank_names, 0, 0, sounds))
-    return header + name.split("/")[-1][:-4].encode().ljust(64, b"\0") + wave_bank.encode().ljust(64, b"\0") + table + body + cue_names
+    return header + bank_name.encode().ljust(64, b"\0") + wave_bank.encode().ljust(64, b"\0") + table + body + cue_names
 
 
 def xact(name):
-    if name.endswith(".xgs"):
+    bank_name, ext = os.path.splitext(os.path.basename(name))
+    if ext == ".xgs":
         return xact_settings()
-    if name.endswith(".xwb"):
-        return xact_wave_bank(name.split("/")[-1][:-4])
+    if ext == ".xwb":
+        return xact_wave_bank(bank_name)
     with open(os.path.join(HERE, "..", "src", "GameAudio.cs")) as f:
-        return xact_sound_bank(name, f.read())
+        return xact_sound_bank(name, bank_name, f.read())
 
 
 def write(name, data):
