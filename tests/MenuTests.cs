@@ -32,8 +32,8 @@ namespace CircuitGame.Tests
             runner.Do(() => menu.MenuEntries.First(e => e.Text == "Options").OnSelectEntry(PlayerIndex.One));
             Assert.True(runner.RunUntil(() => runner.Top is OptionsMenuScreen, 300));
             OptionsMenuScreen options = (OptionsMenuScreen)runner.Top;
-            // Opened from the main menu, the options offer the reset as well.
-            Assert.Equal(new[] { "Music Volume", "Sound Volume", "Controls...", "Display...", "Reset Settings and User Data" },
+            // Opened from the main menu, the options offer the update check and the reset as well.
+            Assert.Equal(new[] { "Music Volume", "Sound Volume", "Controls...", "Display...", "Check For Updates", "Reset Settings and User Data" },
                 runner.Do(() => options.MenuEntries.Select(e => e.Text).ToArray()));
 
             float before = runner.Do(() => DataManagement.GetGameOptionFloat("musicVolume"));

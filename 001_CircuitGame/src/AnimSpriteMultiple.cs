@@ -116,9 +116,8 @@ namespace CircuitGame
                     float startingElapsedTime = (((float)startingFrame) * 0.033333f);
                     currentFrameList.Add(new FrameInfo(startingElapsedTime, startingFrame));
                     xOffset = currentFrameList[currentFrameList.Count - 1].startingFrame;
-                    // tempCol only decreases, so it can never equal checkVal, which is positive;
-                    // xOffSetBump therefore stays at 6.
-                    --tempCol;
+                    // Every checkVal columns (3, then 2) xOffSetBump grows by one.
+                    ++tempCol;
                     if (tempCol == checkVal)
                     {
                         checkVal = 2;

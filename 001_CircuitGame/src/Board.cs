@@ -643,10 +643,8 @@ namespace CircuitGame
           }
 
 
-          // doDiag is true for every layout except Vert. Because of that, the vertical-barrier
-          // branch below can only fire when doDiag is true and the layout is Vert, which never
-          // happens together.
-          if (BoardBarrierLayout != BoardBarrierLayoutEnum.Vert)
+          // doDiag is true whenever the level has a barrier layout.
+          if (BoardBarrierLayout != BoardBarrierLayoutEnum.None)
           {
               doDiag = true;
           }
@@ -3300,8 +3298,9 @@ namespace CircuitGame
                 Vector2 spriteDir = energyBurstPosition - collisionPosition;
                 spriteDir.Normalize();
 
-                // Orients the burst away from the collision point. The rotation is not reset in
-                // the FlipVertically and FlipHorizontally branches, so it keeps its last value.
+                // Orients the burst away from the collision point. Only the branch with no flip
+                // and X > 0 turns it.
+                this.energyBurstRotate = 0;
                 if (spriteDir.X < 0 && spriteDir.Y < 0)
                 {
                     this.energyBurstSE = SpriteEffects.FlipVertically;

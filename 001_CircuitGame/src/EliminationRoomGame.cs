@@ -694,7 +694,7 @@ namespace CircuitGame
                                 int numWorms = worms.Count;
                                 for (int i = 0; i < numWorms; i++)
                                 {
-                                    InputState.GetInstance().FireVibration(worms[i].tomCoreInfo.playerIndex, 1.0f,
+                                    InputState.GetInstance().FireVibration((PlayerIndex)worms[i].creatureNum, 1.0f,
                                         0.1f); // Vibrates all connected controllers;
                                 }
                                 warningVibSpacingTimer = 0.15f;
@@ -904,10 +904,10 @@ namespace CircuitGame
                             // leaving transition is detected for them next update.
                             foreach (EnergyBumperParticle particle in searchLine.energyBumper.particles)
                             {
-                                if (particle.withinAbsorbtionRadius[(int)deadWorm.tomCoreInfo.playerIndex])
+                                if (particle.withinAbsorbtionRadius[deadWorm.creatureNum])
                                 {
-                                    particle.withinAbsorbtionRadius[(int)deadWorm.tomCoreInfo.playerIndex] = false;
-                                    particle.withinAbsorbtionRadiusLast[(int)deadWorm.tomCoreInfo.playerIndex] = false;
+                                    particle.withinAbsorbtionRadius[deadWorm.creatureNum] = false;
+                                    particle.withinAbsorbtionRadiusLast[deadWorm.creatureNum] = false;
                                 }
                             }
                         }
@@ -1189,7 +1189,7 @@ namespace CircuitGame
 
                 // The leader is turned from a player index into a worm-array index before counting
                 // a win. A negative leader is passed on unchanged to the victory screen. The total
-                // tile count given here includes source tiles, unlike in checkVictoryCondition.
+                // tile count given here leaves out source tiles, as in checkVictoryCondition.
                 short gloryPlayer = board.getTerritoryLeader();
                 if (gloryPlayer >= 0)
                 {
@@ -1198,7 +1198,7 @@ namespace CircuitGame
                 }
 
                 EnterPostEvent(this, System.EventArgs.Empty);
-                LoadTerritoryVictoryScreen(gloryPlayer, board.getTerritoryCount(), board.getTerritoryPlaces(), board.getTileCount(), false);
+                LoadTerritoryVictoryScreen(gloryPlayer, board.getTerritoryCount(), board.getTerritoryPlaces(), (short)(board.getTileCount() - board.energySourceTerritoryTiles.Count), false);
             }
             else if (!globalSettings.testing)
             {

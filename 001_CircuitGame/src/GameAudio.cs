@@ -445,8 +445,8 @@ namespace CircuitGame
                     PlayBGM(MusicCategoryDict[MusicCategoryEnum.Territory][Index]);
                     return;
                 case MusicCategoryEnum.Unknown:
-                    // Next(0, 6) yields 0 to 5, so case 6 and the default are never reached.
-                    Index = rnd.Next(0, 6);
+                    // Next(0, 7) yields 0 to 6, so the default is never reached.
+                    Index = rnd.Next(0, 7);
                     switch (Index)
                     {
                         case 0: PlayBGM(BGMtracks.BGMstage_puzzle1); return;

@@ -93,12 +93,14 @@ namespace CircuitGame
             base.Initialize();
         }
         /// <summary>
-        /// The TreatCancelAsSkip argument is not passed on; this overload always starts at element
-        /// 0 with cancel going to the main menu.
+        /// Starts at element 0; with TreatCancelAsSkip, cancel skips the sequence instead of going
+        /// to the main menu.
         /// </summary>
         public LevelDescriptionScreen(StorySequence storySequence, bool TreatCancelAsSkip)
             : this(storySequence, 0)
-        { }
+        {
+            treatCancelAsSkip = TreatCancelAsSkip;
+        }
         /// <summary>
         /// Story constructor: storyElementIndex must be a valid index into storySequence.elements.
         /// The element is reset and started here, not in LoadContent.

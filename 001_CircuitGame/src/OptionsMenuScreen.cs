@@ -175,8 +175,8 @@ namespace CircuitGame
 
             MenuEntries.Add(displayMenuEntry);
 
-            // The update check is offered only on the Steam host.
-            if (GlobalSettings.gameHostType == GameHostTypeEnum.Steam)
+            // The update check is offered only with no host service, where it runs.
+            if (GlobalSettings.gameHostType == GameHostTypeEnum.None)
             {
                 MenuEntries.Add(checkUpdatesMenuEntry);
             }

@@ -235,10 +235,9 @@ namespace CircuitGame
                         break;
 
                     case DeathEffectStateEnum.FadeOut:
-                        // Alpha drops by 100 for every particle each frame, not once per frame, so
-                        // with 50 particles it goes below zero within one update. The byte cast
-                        // wraps or truncates that value rather than clamping it.
-                        globalParticalAlpha -= 100.0f;
+                        // Alpha drops by 100 once per frame, on the first particle, and stops at 0.
+                        if (i == 0)
+                            globalParticalAlpha = Math.Max(0.0f, globalParticalAlpha - 100.0f);
                         transparencyColor = playerColor;
                         transparencyColor.A = (byte)(globalParticalAlpha);
 

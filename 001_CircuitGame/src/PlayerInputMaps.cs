@@ -120,10 +120,9 @@ namespace CircuitGame
             keyboardMapDefault[2].Add(PlayerActions.Grind2, Keys.Decimal);
             keyboardMapDefault[2].Add(PlayerActions.Pause, Keys.None);
             keyboardMapDefault[2].Add(PlayerActions.Back, Keys.Back);
-            // Slot 3 has no Down2 entry. Code that reads keyboardMap[3][PlayerActions.Down2] will
-            // throw until ClearKeyboardMappings adds it.
             keyboardMapDefault[3].Add(PlayerActions.Up, Keys.None);
             keyboardMapDefault[3].Add(PlayerActions.Down, Keys.None);
+            keyboardMapDefault[3].Add(PlayerActions.Down2, Keys.None);
             keyboardMapDefault[3].Add(PlayerActions.Left, Keys.None);
             keyboardMapDefault[3].Add(PlayerActions.Right, Keys.None);
             keyboardMapDefault[3].Add(PlayerActions.Confirm, Keys.None);

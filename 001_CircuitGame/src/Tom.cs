@@ -2255,11 +2255,10 @@ namespace CircuitGame
 								screenPosition = moveGoalScreenPosition;
 								centerPosition.X = screenPosition.X;
 								centerPosition.Y = screenPosition.Y;
-                                // This assigns the negative frame time instead of subtracting it,
-                                // so a positive counter becomes negative after one frame and the
-                                // arrival logic runs on the next frame.
+                                // The post-move delay counts down by the frame time before the
+                                // arrival logic runs.
                                 if (moveDelayPostCounter > 0)
-                                { moveDelayPostCounter = -(float)gameTime.ElapsedGameTime.TotalSeconds; }
+                                { moveDelayPostCounter -= (float)gameTime.ElapsedGameTime.TotalSeconds; }
                                 else
                                 {
                                     moving = false;
@@ -3182,9 +3181,6 @@ namespace CircuitGame
                                             ownedGroupsToCheck.Add(tTile);
                                         }
                                     }//per tile along verticle
-                                    // clearTags runs inside the pair loop. The first pass removes
-                                    // every tag, so the owner marking below sees empty lists.
-                                    clearTags(2f);
                                 }//per verticle
 
                                 foreach (Tile territGroup in board.getClaimedGroupTiles(ownedGroupsToCheck))
@@ -3202,6 +3198,7 @@ namespace CircuitGame
                                 {
                                     edge.addOwner(tomCoreInfo);
                                 }
+                                clearTags(2f);
 
                                 foreach (TerritoryTile tile in board.TerritoryTiles)
                                 {
