@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using CircuitGame.GameScreens.BillboardScreens;
+using CircuitGame.HelperRoutines;
 using CircuitGame.OtherScreens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -27,6 +29,16 @@ namespace CircuitGame.Tests
         {
             runner.Press(runner.Top, keys);
             runner.RunFrames(2);
+        }
+
+        private static System.Collections.Generic.List<Keys> HeldKeys => (System.Collections.Generic.List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        private void Hold(Keys key, int frames)
+        {
+            runner.Do(() => HeldKeys.Add(key));
+            runner.RunFrames(frames);
+            runner.Do(() => HeldKeys.Remove(key));
+            runner.RunFrames(10);
         }
 
         private bool TopIs<T>() where T : GameScreen
@@ -127,9 +139,17 @@ namespace CircuitGame.Tests
             foreach (Direction d in new[] { Direction.Right, Direction.Right, Direction.Down, Direction.Down, Direction.Left, Direction.Left, Direction.Up, Direction.Up })
                 Move(game, one, d);
             runner.Do(() => game.PlayerGrinding(one, false));
+            // The loop's outline is marked as player 1's.
+            FieldInfo owners = typeof(GraphComponent).GetField("owners", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(8, runner.Do(() => one.board.edges.Count(e => ((System.Collections.Generic.List<TomCore>)owners.GetValue(e)).Contains(one.tomCoreInfo))));
 
             Assert.True(runner.RunUntil(() => TopIs<TerritoryVictoryScreen>(), 1500));
             Board board = one.board;
+            // The round ended on the clock; the shares are of the claimable tiles, source tiles
+            // left out, as at a domination ending.
+            Assert.NotEmpty(board.energySourceTerritoryTiles);
+            Assert.Equal((short)(board.getTileCount() - board.energySourceTerritoryTiles.Count),
+                typeof(TerritoryVictoryScreen).GetField("territoryTotal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(runner.Top));
             Assert.True(board.getTerritoryCount()[0] > 0);
             Assert.Equal(0, board.getTerritoryCount()[1]);
             Assert.Equal(0, board.getTerritoryLeader());
@@ -191,6 +211,60 @@ namespace CircuitGame.Tests
             runner.RunFrames(40);
             Press(Keys.Escape);
             ToMainMenu();
+        }
+
+        [Fact]
+        public void CooperativeStoryWithTwoPlayersSkipsTheIntroAndTheSecondLevelsBarrierBouncesAPlayerBack()
+        {
+            ToMainMenu();
+            runner.Do(GameRunner.NewProfile);
+            SelectMainMenuEntry("Cooperative Story");
+            Assert.True(runner.RunUntil(() => TopIs<PlayersScreen>(), 300));
+            Press(Keys.D2);
+            runner.RunFrames(40);
+            Press(Keys.D2);
+
+            // The intro with the key overlays treats cancel as a skip: cancel (Escape with a
+            // modifier; Escape alone is a skip, which the overlay refuses) goes on to the co-op
+            // world map, not back to the main menu.
+            Assert.True(runner.RunUntil(() => TopIs<LevelDescriptionScreen>() && runner.Top.ScreenState == ScreenState.Active, 300));
+            runner.RunFrames(30);
+            Press(Keys.LeftControl, Keys.Escape);
+            Assert.True(runner.RunUntil(() => TopIs<BillboardManager>(), 900));
+            Assert.Equal(CampaignTypeEnum.MultiPlayerCampaign, GlobalSettings.currentCampaignType);
+
+            // Area one's schematic with both avatars; the first level counts as won, so the
+            // avatars step down to 01.02 and start it.
+            BillboardManager manager = (BillboardManager)runner.Top;
+            runner.RunFrames(30);
+            Hold(Keys.Enter, 3);
+            Assert.True(runner.RunUntil(() => typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString() == "ManagingBillboardMap", 1200));
+            AreaMapData map = runner.Do(() => AreaMapData.GetInstance());
+            Assert.True(runner.RunUntil(() => map.playerAvatars.Count == 2 && !map.playerAvatars.First().Value.isSpawning(), 600));
+            runner.Do(() => map.TriggerEventsOnCompletion(map.areaNodes[Area.AreaOne][0], false));
+            Hold(Keys.Down, 3);
+            runner.RunFrames(60);
+            Hold(Keys.Enter, 3);
+            Assert.True(runner.RunUntil(() => TopIs<EliminationRoomGame>(), 900));
+            EliminationRoomGame game = (EliminationRoomGame)runner.Top;
+            Assert.Same(map.areaNodes[Area.AreaOne][1], map.activatedNode);
+
+            // Its vertical barrier stands on the middle column, one edge per row between the borders.
+            Board board = game.getBoard();
+            Assert.Equal(BoardBarrierLayoutEnum.Vert, board.BoardBarrierLayout);
+            Assert.NotEmpty(board.barrierEdges);
+            Assert.All(board.barrierEdges, e => Assert.Equal((e.node1.boardPosition.X, e.node2.boardPosition.X), (board.barrierIndexHorz, board.barrierIndexHorz)));
+
+            // Player 1 runs right: on the barrier's column it is sent back every time.
+            Assert.True(runner.RunUntil(() => game.worms.All(w => w.isEnabled()), 600));
+            Tom one = game.worms[0];
+            for (int i = 0; i < board.barrierIndexHorz + 2; i++)
+                Move(game, one, Direction.Right);
+            Assert.Equal(board.barrierIndexHorz, one.BoardPosition.X);
+
+            runner.Do(() => CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance()));
+            ToMainMenu();
+            runner.Do(GameRunner.NewProfile);
         }
 
         [Fact]

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CircuitGame.HelperRoutines;
+using CircuitGame.OtherScreens;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace CircuitGame.Tests
+{
+    /// <summary>
+    /// Rules the jobs rest on that their own tests don't reach: a fourth player's menu input and
+    /// the death burst's fade.
+    /// </summary>
+    [Collection("Game")]
+    public class PlayRulesTests
+    {
+        private readonly GameRunner runner;
+
+        public PlayRulesTests(GameRunner runner)
+        {
+            this.runner = runner;
+        }
+
+        [Fact]
+        public void AMenuThatPlayerFourOpensReadsPlayerFoursKeysEveryFrame()
+        {
+            Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen && runner.Top.ScreenState == ScreenState.Active, 900));
+            MainMenuScreen menu = (MainMenuScreen)runner.Top;
+            runner.Do(() => menu.MenuEntries.First(e => e.Text == "Extras").OnSelectEntry(PlayerIndex.Four));
+            Assert.True(runner.RunUntil(() => runner.Top is ExtrasMenuScreen && runner.Top.ScreenState == ScreenState.Active, 300));
+            Assert.Equal(PlayerIndex.Four, runner.Top.ControllingPlayer);
+            // Each frame the menu asks player 4's keys for up and down (both keys of down).
+            runner.RunFrames(10);
+            runner.Do(() => CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance()));
+            Assert.True(runner.RunUntil(() => runner.Top is MainMenuScreen, 600));
+        }
+
+        [Fact]
+        public void ADeathBurstFadesOnceAFrameToNothingBeforeTheRespawn()
+        {
+            FieldInfo state = typeof(PlayerDeadEffect).GetField("deathState", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo tint = typeof(PlayerDeadEffect).GetField("transparencyColor", BindingFlags.NonPublic | BindingFlags.Instance);
+            List<byte> alphas = runner.Do(() =>
+            {
+                PlayerDeadEffect effect = new PlayerDeadEffect(Vector2.UnitX, new Vector2(200, 200), new Vector2(400, 300), Color.Red);
+                GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
+                List<byte> seen = new List<byte>();
+                for (int i = 0; i < 600 && (DeathEffectStateEnum)state.GetValue(effect) != DeathEffectStateEnum.Respawn; i++)
+                {
+                    // The phase for this frame is chosen first, then the particles are moved and tinted.
+                    effect.Update(frame);
+                    if ((DeathEffectStateEnum)state.GetValue(effect) == DeathEffectStateEnum.FadeOut)
+                        seen.Add(((Color)tint.GetValue(effect)).A);
+                }
+                return seen;
+            });
+            // 0.1 s of fading at 60 frames a second: 100 off the alpha a frame, held at 0.
+            Assert.True(alphas.Count >= 3, string.Join(",", alphas));
+            Assert.Equal(new byte[] { 155, 55, 0 }, alphas.Take(3));
+            Assert.All(alphas.Skip(3), a => Assert.Equal(0, a));
+        }
+    }
+}
