@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
@@ -110,6 +112,19 @@ namespace CircuitGame.Tests
         {
             StoredData.DeleteSlotData(GlobalSettings.saveSlotNumber);
             DataManagement.Initialize(true);
+        }
+
+        // The keys MonoGame's keyboard reports as held (the list its SDL key events fill), so a
+        // key held here goes through InputState and the screens as a real key press would.
+        public static List<Keys> HeldKeys => (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>Holds the key for that many frames, then lets it go for ten.</summary>
+        public void Hold(Keys key, int frames)
+        {
+            Do(() => HeldKeys.Add(key));
+            RunFrames(frames);
+            Do(() => HeldKeys.Remove(key));
+            RunFrames(10);
         }
 
         public void RunFrames(int frames)

@@ -22,18 +22,6 @@ namespace CircuitGame.Tests
             this.runner = runner;
         }
 
-        // The keys MonoGame's keyboard reports as held (the list its SDL key events fill), so a
-        // key held here goes through InputState and the screens as a real key press would.
-        private static List<Keys> HeldKeys => (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-        private void Hold(Keys key, int frames)
-        {
-            runner.Do(() => HeldKeys.Add(key));
-            runner.RunFrames(frames);
-            runner.Do(() => HeldKeys.Remove(key));
-            runner.RunFrames(10);
-        }
-
         private static string ManagerState(BillboardManager manager)
         {
             return typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString();
@@ -69,15 +57,15 @@ namespace CircuitGame.Tests
         // points back into the circuit.
         private void TurnTheDeadEndBack()
         {
-            Hold(Keys.Right, 120);
-            Hold(Keys.Down, 120);
-            runner.Do(() => HeldKeys.Add(Keys.Space));
+            runner.Hold(Keys.Right, 120);
+            runner.Hold(Keys.Down, 120);
+            runner.Do(() => GameRunner.HeldKeys.Add(Keys.Space));
             foreach (Keys key in new[] { Keys.Left, Keys.Up, Keys.Right })
             {
-                Hold(key, 1);
+                runner.Hold(key, 1);
                 runner.RunFrames(20);
             }
-            runner.Do(() => HeldKeys.Remove(Keys.Space));
+            runner.Do(() => GameRunner.HeldKeys.Remove(Keys.Space));
         }
 
         [Fact]
@@ -99,19 +87,19 @@ namespace CircuitGame.Tests
 
             // area one's schematic: only the first node open
             runner.RunFrames(30);
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => ManagerState(manager) == "ManagingBillboardMap", 1200));
             Assert.Equal(new[] { false, true, true, true }, Enumerable.Range(0, 4).Select(i => Node(i).Locked).ToArray());
             Assert.True(runner.RunUntil(() => !AreaMapData.GetInstance().playerAvatars.First().Value.isSpawning(), 600));
 
             // the first node: its tutorial video (continue at every stop), then the level
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             for (int i = 0; i < 30 && !(runner.Top is EliminationRoomGame); i++)
             {
                 runner.RunFrames(30);
                 if (ManagerState(manager) == "PlayingTutorial")
                 {
-                    Hold(Keys.Enter, 3);
+                    runner.Hold(Keys.Enter, 3);
                 }
             }
             Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame, 600));
@@ -126,7 +114,7 @@ namespace CircuitGame.Tests
             runner.RunFrames(60);
             runner.Do(() => lost.getBoard().CurrentEnergyBarAmount = 1);
             Assert.True(runner.RunUntil(() => runner.Top is PuzzleFailureScreen, 600));
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame && runner.Top != lost, 600));
             Assert.False(Node(0).Solved);
 
@@ -146,7 +134,7 @@ namespace CircuitGame.Tests
             Assert.Equal((score >= gold, score < gold && score >= silver, score < silver), (won.Gold, won.Silver, won.Bronze));
 
             // back on the schematic: the node solved, the next one open
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => runner.Top is BillboardManager && ManagerState((BillboardManager)runner.Top) == "ManagingBillboardMap", 1200),
                 string.Join(",", runner.Do(() => runner.Screens.Select(s => s.GetType().Name + (s is BillboardManager ? ManagerState((BillboardManager)s) : "")))));
             Assert.False(Node(1).Locked);

@@ -31,16 +31,6 @@ namespace CircuitGame.Tests
             runner.RunFrames(2);
         }
 
-        private static System.Collections.Generic.List<Keys> HeldKeys => (System.Collections.Generic.List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-        private void Hold(Keys key, int frames)
-        {
-            runner.Do(() => HeldKeys.Add(key));
-            runner.RunFrames(frames);
-            runner.Do(() => HeldKeys.Remove(key));
-            runner.RunFrames(10);
-        }
-
         private bool TopIs<T>() where T : GameScreen
         {
             return runner.Top is T && !runner.Top.IsExiting;
@@ -237,14 +227,14 @@ namespace CircuitGame.Tests
             // avatars step down to 01.02 and start it.
             BillboardManager manager = (BillboardManager)runner.Top;
             runner.RunFrames(30);
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString() == "ManagingBillboardMap", 1200));
             AreaMapData map = runner.Do(() => AreaMapData.GetInstance());
             Assert.True(runner.RunUntil(() => map.playerAvatars.Count == 2 && !map.playerAvatars.First().Value.isSpawning(), 600));
             runner.Do(() => map.TriggerEventsOnCompletion(map.areaNodes[Area.AreaOne][0], false));
-            Hold(Keys.Down, 3);
+            runner.Hold(Keys.Down, 3);
             runner.RunFrames(60);
-            Hold(Keys.Enter, 3);
+            runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => TopIs<EliminationRoomGame>(), 900));
             EliminationRoomGame game = (EliminationRoomGame)runner.Top;
             Assert.Same(map.areaNodes[Area.AreaOne][1], map.activatedNode);
