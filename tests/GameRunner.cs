@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using CircuitGame.GameScreens.BillboardScreens;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
@@ -125,6 +126,12 @@ namespace CircuitGame.Tests
             RunFrames(frames);
             Do(() => HeldKeys.Remove(key));
             RunFrames(10);
+        }
+
+        /// <summary>What the story's world map screen is doing (its schematic, a tutorial...).</summary>
+        public static string ManagerState(BillboardManager manager)
+        {
+            return typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString();
         }
 
         public void RunFrames(int frames)

@@ -22,11 +22,6 @@ namespace CircuitGame.Tests
             this.runner = runner;
         }
 
-        private static string ManagerState(BillboardManager manager)
-        {
-            return typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString();
-        }
-
         // A new profile, as the main menu's delete-save combination makes it.
         private void NewProfile()
         {
@@ -88,7 +83,7 @@ namespace CircuitGame.Tests
             // area one's schematic: only the first node open
             runner.RunFrames(30);
             runner.Hold(Keys.Enter, 3);
-            Assert.True(runner.RunUntil(() => ManagerState(manager) == "ManagingBillboardMap", 1200));
+            Assert.True(runner.RunUntil(() => GameRunner.ManagerState(manager) == "ManagingBillboardMap", 1200));
             Assert.Equal(new[] { false, true, true, true }, Enumerable.Range(0, 4).Select(i => Node(i).Locked).ToArray());
             Assert.True(runner.RunUntil(() => !AreaMapData.GetInstance().playerAvatars.First().Value.isSpawning(), 600));
 
@@ -97,7 +92,7 @@ namespace CircuitGame.Tests
             for (int i = 0; i < 30 && !(runner.Top is EliminationRoomGame); i++)
             {
                 runner.RunFrames(30);
-                if (ManagerState(manager) == "PlayingTutorial")
+                if (GameRunner.ManagerState(manager) == "PlayingTutorial")
                 {
                     runner.Hold(Keys.Enter, 3);
                 }
@@ -135,8 +130,8 @@ namespace CircuitGame.Tests
 
             // back on the schematic: the node solved, the next one open
             runner.Hold(Keys.Enter, 3);
-            Assert.True(runner.RunUntil(() => runner.Top is BillboardManager && ManagerState((BillboardManager)runner.Top) == "ManagingBillboardMap", 1200),
-                string.Join(",", runner.Do(() => runner.Screens.Select(s => s.GetType().Name + (s is BillboardManager ? ManagerState((BillboardManager)s) : "")))));
+            Assert.True(runner.RunUntil(() => runner.Top is BillboardManager && GameRunner.ManagerState((BillboardManager)runner.Top) == "ManagingBillboardMap", 1200),
+                string.Join(",", runner.Do(() => runner.Screens.Select(s => s.GetType().Name + (s is BillboardManager ? GameRunner.ManagerState((BillboardManager)s) : "")))));
             Assert.False(Node(1).Locked);
             Assert.True(Node(2).Locked);
 

@@ -228,7 +228,7 @@ namespace CircuitGame.Tests
             BillboardManager manager = (BillboardManager)runner.Top;
             runner.RunFrames(30);
             runner.Hold(Keys.Enter, 3);
-            Assert.True(runner.RunUntil(() => typeof(BillboardManager).GetField("_currentManagerState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager).ToString() == "ManagingBillboardMap", 1200));
+            Assert.True(runner.RunUntil(() => GameRunner.ManagerState(manager) == "ManagingBillboardMap", 1200));
             AreaMapData map = runner.Do(() => AreaMapData.GetInstance());
             Assert.True(runner.RunUntil(() => map.playerAvatars.Count == 2 && !map.playerAvatars.First().Value.isSpawning(), 600));
             runner.Do(() => map.TriggerEventsOnCompletion(map.areaNodes[Area.AreaOne][0], false));
@@ -239,7 +239,7 @@ namespace CircuitGame.Tests
             EliminationRoomGame game = (EliminationRoomGame)runner.Top;
             Assert.Same(map.areaNodes[Area.AreaOne][1], map.activatedNode);
 
-            // Its vertical barrier stands on the middle column, one edge per row between the borders.
+            // Its vertical barrier stands on the middle column.
             Board board = game.getBoard();
             Assert.Equal(BoardBarrierLayoutEnum.Vert, board.BoardBarrierLayout);
             Assert.NotEmpty(board.barrierEdges);
