@@ -462,7 +462,7 @@ namespace CircuitGame
 
         /// <summary>
         /// Restarts from frame 0 and re-arms the keyframes. A transition is set up only if a method
-        /// is given with a positive frame, but an earlier armed transition is not cleared here.
+        /// is given with a positive frame; otherwise an earlier armed transition is cleared here.
         /// </summary>
         public virtual void PlayOnce(animFinishedDelegate animFinishedMethod, animTransitionDelegate animTransitionMethod, animKeyFrameDelegate animKeyFrameMethod, animPlayDelayElapsedDelegate animPlayDelayElapsed, int animTransitionFrame,double playDelay, float startingElapsedTime)
         {            
@@ -480,10 +480,7 @@ namespace CircuitGame
             this.playOnce = true;
             this.playing = true;
             this.playDelay = (double)playDelay;
-            if ((animTransitionMethod != null) && (animTransitionFrame > 0))
-            {
-                this.transition = true;
-            }
+            this.transition = (animTransitionMethod != null) && (animTransitionFrame > 0);
                         
         }
         
