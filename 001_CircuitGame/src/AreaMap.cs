@@ -234,7 +234,9 @@ namespace CircuitGame {
 
 					// Records the launched level in the billboard state before saving, so the save
 					// holds it.
-					SDBillboardMap.States = SDBillboardMap.States.SetValue("LastActivatedLevel", playerAvatar.currentMapNode.levelNumberToLoad);
+					if (SDBillboardMap != null) {
+						SDBillboardMap.States = SDBillboardMap.States.SetValue("LastActivatedLevel", playerAvatar.currentMapNode.levelNumberToLoad);
+					}
 
 					DataManagement.Save();
 
@@ -345,12 +347,10 @@ namespace CircuitGame {
 		//Same check as IsFullySolved, but with the skip case removed.
 		public bool IsFullySolvedNoSkips() {
 			try {
-				// A cached true from IsFullySolved also counts here, even if nodes were skipped.
-				if (!this.markedAsFullySolved) {
-					for (int i = 1; i < areaMapData.areaNodes[area].Count; i++) {
-						if (!areaMapData.areaNodes[area][i].isSolved) {
-							return false;
-						}
+				// The nodes are always checked, since a cached true from IsFullySolved may include skipped nodes.
+				for (int i = 1; i < areaMapData.areaNodes[area].Count; i++) {
+					if (!areaMapData.areaNodes[area][i].isSolved) {
+						return false;
 					}
 				}
 				return true;
