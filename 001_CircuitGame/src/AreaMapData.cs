@@ -2147,7 +2147,10 @@ namespace CircuitGame
                 {
                     currentChatterTrack = SFXtracks.None;
                     playerAvatars[currentChatteringPlayer].worm.SetCurrentEmotion(EmotionEnum.Neutral);
-                    playerAvatars[currentListeningPlayer].worm.SetCurrentEmotion(EmotionEnum.Neutral);
+                    if (chattingToOtherTom)
+                    {
+                        playerAvatars[currentListeningPlayer].worm.SetCurrentEmotion(EmotionEnum.Neutral);
+                    }
 
                     // 50/50 Reply
                     if (chattingToOtherTom)
