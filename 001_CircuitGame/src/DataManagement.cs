@@ -152,7 +152,7 @@ namespace CircuitGame
             bool UserFileSuccessCreate = StoredData.CreateUserDataFile(GlobalSettings.saveSlotNumber);
             if (UserFileSuccessCreate)
             {
-                bool generatedFromBinary = false;
+                bool generatedFromFile = false;
                 byte[] fileData = StoredData.GetBinaryFileContents(GlobalSettings.saveSlotNumber);
                 if (fileData != null)
                 {
@@ -163,7 +163,7 @@ namespace CircuitGame
                     try
                     {
                         CurrentGameData = (GameData)BF.Deserialize(memStream);
-                        generatedFromBinary = true;
+                        generatedFromFile = true;
                     }
                     catch (Exception)
                     {
@@ -171,6 +171,7 @@ namespace CircuitGame
                         if (doc != null)
                         {
                             CurrentGameData = CurrentGameData.UpdateFromXml(doc);
+                            generatedFromFile = true;
                         }
                     }
                     finally
@@ -179,7 +180,7 @@ namespace CircuitGame
                     }
                 }
 
-                if (generatedFromBinary)
+                if (generatedFromFile)
                 {
                     LoadScoresFromCurrentGameData();
                     DataLoaded = true;
@@ -329,8 +330,8 @@ namespace CircuitGame
                 }
             }
 
-            Boolean generatedFromBinary = false;
-            PostDataLoad(generatedFromBinary);
+            Boolean generatedFromFile = false;
+            PostDataLoad(generatedFromFile);
         }
 
         private static void LoadScoresFromCurrentGameData()
