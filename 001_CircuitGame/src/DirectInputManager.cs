@@ -18,8 +18,7 @@ namespace CircuitGame
     {
 
         /// <summary>
-        /// Replaced each Update by the POV array of the first non-null joystick, so every player's
-        /// left-stick position reads from that one device.
+        /// Replaced each Update by the POV array of the first non-null joystick.
         /// </summary>
         public int[] povControllers;
         public DirectInputState[] CurrentDirectInputStatesDefault;
@@ -31,7 +30,7 @@ namespace CircuitGame
         
         public DirectInputManager()
         {
-            // Four entries so GetLeftStickPosition can index by any PlayerIndex before the first
+            // Four entries so the array can be indexed by any PlayerIndex before the first
             // Update fills the array.
             povControllers = new int[4];
         }
@@ -189,9 +188,8 @@ namespace CircuitGame
                             return false;
                     case (DInputButtonTypeEnum.POV):
                         int[] pov = state.GetPointOfViewControllers();
-                        // Indexes the hat array by player number, so player 2 reads the second hat
-                        // of this joystick, not hat zero.
-                        if (pov[(int)playerIndex] == value)
+                        // Reads hat zero of this joystick, whichever player owns it.
+                        if (pov[0] == value)
                             return true;
                         else
                             return false;
@@ -240,7 +238,7 @@ namespace CircuitGame
                             return false;
                     case (DInputButtonTypeEnum.POV):
                         int[] pov = state.GetPointOfViewControllers();
-                        return (pov[(int)playerIndex] != value);
+                        return (pov[0] != value);
                 }
                 return false;
             }
@@ -272,9 +270,9 @@ namespace CircuitGame
 
         public TriggerDirectionStateEnum GetLeftStickPosition()
         {
-            // Reads the manager's cached hat array, not this joystick's own state, and only the
+            // Reads this joystick's own first hat, and only the
             // four exact cardinal angles; diagonals such as 4500 give NoneOrCentered.
-            switch (parentManager.povControllers[(int)playerIndex])
+            switch (currentState.GetPointOfViewControllers()[0])
             {
                 case 0:
                     return TriggerDirectionStateEnum.Up;
