@@ -206,7 +206,7 @@ namespace CircuitGame
         /// </summary>
         public bool isVerticle()
         {
-            if (angle > MathHelper.ToRadians(60) || angle < MathHelper.ToRadians(-60))
+            if (Math.Abs(Math.Sin(angle)) > Math.Sin(MathHelper.ToRadians(60)))
             {
                 return true;
             }
