@@ -293,8 +293,8 @@ namespace CircuitGame
 
         /// <summary>
         /// In puzzle mode the board's energy is cleared and energy flow restarted after the base
-        /// reset. The dead-worm list and the completion flag are also cleared, so
-        /// checkVictoryCondition can run again.
+        /// reset. The dead-worm list and the completion and game-over flags are also cleared, so
+        /// checkVictoryCondition and SetGameOver can run again.
         /// </summary>
         public override void Reset(bool sameInitialState)
         {
@@ -305,6 +305,7 @@ namespace CircuitGame
                 board.TryStartEnergyFlow();
             }
             levelComplete = false;
+            gameOver = false;
 
             deadWorms.Clear();
         }
@@ -978,8 +979,8 @@ namespace CircuitGame
         private bool gameOver;
         public override void SetGameOver(string gameOverMessage)
         {
-            // Game over runs only once per screen instance, so calls from both the clock and a
-            // failure path do not stack failure screens.
+            // Game over runs only once per round (Reset clears it), so calls from both the clock
+            // and a failure path do not stack failure screens.
             if (gameOver)
             {
                 return;
@@ -1060,13 +1061,14 @@ namespace CircuitGame
                                 // Relative level indexes are zero-based here, so 4 points to the
                                 // fifth level of an area, in line with the achievement names.
                                 if ((board.glitchesDropped == 0) &&
+                                    (AreaMapData.GetInstance().activatedNode != null) &&
                                     (AreaMapData.GetInstance().activatedNode.nodeArea == Area.AreaTwo) &&
                                     AreaMapData.AreaLevels.GetRelativeIndex(AreaMapData.GetInstance().activatedNode.nodeArea, GlobalSettings.currentCampaignType, AreaMapData.GetInstance().activatedNode.levelNumberToLoad) == 4)
                                 {
                                     AchievementManagement.AwardAchievement(AchievementManagement.AchievementTypeEnum.NoGlitchesDropped2_05);
                                 }
 
-                                if (board.energyPelletsStolen == 0)
+                                if ((board.energyPelletsStolen == 0) && (AreaMapData.GetInstance().activatedNode != null))
                                 {
                                     if ((AreaMapData.GetInstance().activatedNode.nodeArea == Area.AreaThree) &&
                                         AreaMapData.AreaLevels.GetRelativeIndex(AreaMapData.GetInstance().activatedNode.nodeArea, GlobalSettings.currentCampaignType, AreaMapData.GetInstance().activatedNode.levelNumberToLoad) == 3)
@@ -1086,6 +1088,7 @@ namespace CircuitGame
                                 }
 
                                 if ((board.deathCount == 0) &&
+                                    (AreaMapData.GetInstance().activatedNode != null) &&
                                     (AreaMapData.GetInstance().activatedNode.nodeArea == Area.AreaSix) &&
                                     AreaMapData.AreaLevels.GetRelativeIndex(AreaMapData.GetInstance().activatedNode.nodeArea, GlobalSettings.currentCampaignType, AreaMapData.GetInstance().activatedNode.levelNumberToLoad) == 9)
                                 {

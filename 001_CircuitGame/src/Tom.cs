@@ -3572,7 +3572,7 @@ namespace CircuitGame
             {
                 // The orbit achievements need this many balls orbiting at the same time, and they
                 // are only given in the listed areas.
-                Area currArea = AreaMapData.GetInstance().activatedNode.nodeArea;
+                Area? currArea = AreaMapData.GetInstance().activatedNode?.nodeArea;
                 if (currArea == Area.AreaThree || currArea == Area.AreaFour || currArea == Area.AreaFive || currArea == Area.AreaSix)
                 {
                     if (orbitingEnergyBallList.Count >= 4)
