@@ -187,7 +187,7 @@ namespace CircuitGame
 
             worms[0].enabled = true;
 
-            if ( enableTutorial )
+            if ( enableTutorial && worms.Count > 1 )
             {
                 worms[1].enabled = true;
             }
