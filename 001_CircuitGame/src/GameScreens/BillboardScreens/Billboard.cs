@@ -355,7 +355,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 
                 if (hasArrow)
                 {
-                    if (!this.IsMapFullySolved) spriteBatch.Draw(arrow_right_off, arrowPosition * globalScale, null, Color.White, 0f, Vector2.Zero, globalScale, SpriteEffects.None, 0.5f);
+                    if (!this.IsMapFullySolved) spriteBatch.Draw(arrow_right_off, arrowPosition, null, Color.White, 0f, Vector2.Zero, globalScale, SpriteEffects.None, 0.5f);
                     else
                     {
                         // The flicker plays only while running; before it starts or after it ends
@@ -578,7 +578,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // Stores the first node's level number, so the next Activated puts avatars at the
             // start of the area; it must follow InitializeAreaNodes, which rebuilds
             // areaNodes[area].
-            this.BillboardMap.SDBillboardMap.States = BillboardMap.SDBillboardMap.States.SetValue("LastActivatedLevel", areaMapData.areaNodes[area][0].levelNumberToLoad);
+            if (this.BillboardMap.SDBillboardMap != null) this.BillboardMap.SDBillboardMap.States = BillboardMap.SDBillboardMap.States.SetValue("LastActivatedLevel", areaMapData.areaNodes[area][0].levelNumberToLoad);
             this.IsMapFullySolved = false;
                 // Saving before the texture refresh keeps the stored state matching what is about
                 // to be shown.
