@@ -652,13 +652,13 @@ namespace CircuitGame.GameScreens.BillboardScreens
 			{
 				#region ManagingBillboards
 				case ManagerStateEnum.ManagingBillboards:
-					// Right now, only the first controller can run this part of the manager.  If they disconnect in the
+					// Each active player's input runs this part of the manager in turn.  If one disconnects in the
 					// middle of a transition - what should happen?.  We can go with what we have - if the source
 					// controller (whatever that means) disconnects it's a pause issue and that's it.
 					// This means that we will need player index information regarding which player requested the map.
 
 					// try to see if the current billboard is handling it's own input - per-billboard basis
-					// if billboard handles it, we don't care anymore about second game controller input
+					// if billboard handles it, the manager skips the rest for this player
 					if (!areBillboardsSliding)
 					{
 						#region Slider is quiet - we can do stuff
@@ -977,7 +977,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 				#endregion
 			}
 
-			return false;
+			return true;
 		}
 
 		public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
