@@ -243,6 +243,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
             this.silverMedalCount = silverMedalCount;
             this.bronzeMedalCount = bronzeMedalCount;
             this.totalScore = totalScore;
+            totalScoreValue = totalScore.ToString("#,##0", System.Globalization.CultureInfo.CreateSpecificCulture("en-US"));
 
             // Centering calcs
             medalSize = screenManager.menuFont30.MeasureString(medalsLabel) * 0.5f;
