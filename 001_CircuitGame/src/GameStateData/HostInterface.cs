@@ -684,13 +684,12 @@ namespace CircuitGame.GameStateData
                         }
                     }
 
-                    // Ranks are taken from the cached dictionary's enumeration order, which is not
-                    // guaranteed to follow score order.
+                    // Ranks are assigned from the cached scores, highest score first.
                     newDict = leaderboardScoreDict[e.requestData.hndle].scoreDict;
 
                     //update local persistent data
                     int rank = 1;
-                    foreach (KeyValuePair<UInt32, PlayerScoreInfo> vp in newDict)
+                    foreach (KeyValuePair<UInt32, PlayerScoreInfo> vp in newDict.OrderByDescending(p => p.Value.score))
                     {
                         PlayerScoreInfo lbps = vp.Value;
                         if (lbps.friendSteamID != HostInterface.HostPlayerID)
