@@ -887,7 +887,7 @@ namespace CircuitGame
         public void SetNormalMode(GameSettingsMode settingsMode)
         {
             ModeSettings normalSetting = TerritoryMode_Presets[TerritoryPresets.LandGrab];
-            SyncGlobalWithModeSettings(settingsMode, TerritoryPresets.VanillaBean);
+            SyncGlobalWithModeSettings(settingsMode, TerritoryPresets.LandGrab);
         }
 
         /// <summary>
