@@ -258,11 +258,11 @@ namespace CircuitGame.HelperRoutines
                                 // One path is dequeued per pass, so each frame loads at most
                                 // maxImageToLoadPerFrame textures. A group of 10 paths at the
                                 // default of 1 takes 10 frames.
-                                string path = queuedAssetDict[currentlyProcessingKey].assetPathQueue.Dequeue();
+                                string path = (queuedAssetDict[currentlyProcessingKey].assetPathQueue.Count > 0) ? queuedAssetDict[currentlyProcessingKey].assetPathQueue.Dequeue() : null;
 
                                 // A path already cached by another group is only dequeued, so it
                                 // still counts toward that group's progress.
-                                if (!textureDict.ContainsKey(path))
+                                if (null != path && !textureDict.ContainsKey(path))
                                 {
                                     Texture2D texture = screenManager.Content.Load<Texture2D>(path);
 
