@@ -165,10 +165,10 @@ namespace CircuitGame.HelperRoutines
             failedOnFS = false;
             if (graphics.IsFullScreen)
             {
-                // Nothing is changed while the back buffer already equals the game resolution; the
-                // viewport is not reconfigured in that case either.
-                if ((graphics.GraphicsDevice.PresentationParameters.BackBufferWidth != SCREEN_WIDTH) ||
-                  (graphics.GraphicsDevice.PresentationParameters.BackBufferHeight != SCREEN_HEIGHT))
+                // A mode is searched for only while the back buffer equals the game resolution; the
+                // viewport is not reconfigured otherwise.
+                if ((graphics.GraphicsDevice.PresentationParameters.BackBufferWidth == SCREEN_WIDTH) &&
+                  (graphics.GraphicsDevice.PresentationParameters.BackBufferHeight == SCREEN_HEIGHT))
                 {
                     var displayMode = graphics.GraphicsDevice.Adapter.SupportedDisplayModes.GetEnumerator();
                     int itr = 0;
