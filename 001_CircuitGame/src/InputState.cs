@@ -1004,10 +1004,9 @@ namespace CircuitGame
                                 }
                             default:
                                 {
-                                    // An action with neither a map entry nor a fallback returns
-                                    // false for the first non-Keyboard slot and ends the whole
-                                    // scan, even if later slots are Keyboard.
-                                    return false;
+                                    // An action with neither a map entry nor a fallback skips
+                                    // this non-Keyboard slot and moves on to the next slot.
+                                    continue;
                                 }
                         }
                     }
@@ -1733,7 +1732,28 @@ namespace CircuitGame
             }
             else
             {
-                return (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Left, false, out playerIndex, out isKBInput, out detectedKBKey));
+                if (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Up, false, out playerIndex, out isKBInput, out detectedKBKey))
+                {
+                    direction = Direction.Up;
+                }
+                else if (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Down, false, out playerIndex, out isKBInput, out detectedKBKey))
+                {
+                    direction = Direction.Down;
+                }
+                else if (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Down2, false, out playerIndex, out isKBInput, out detectedKBKey))
+                {
+                    direction = Direction.Down;
+                }
+                else if (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Left, false, out playerIndex, out isKBInput, out detectedKBKey))
+                {
+                    direction = Direction.Left;
+                }
+                else if (RouteGeneralPlayerPressInput(newPress, false, PlayerActions.Right, false, out playerIndex, out isKBInput, out detectedKBKey))
+                {
+                    direction = Direction.Right;
+                }
+
+                return direction != Direction.None;
             }
         }
 
