@@ -672,7 +672,10 @@ namespace CircuitGame
                     // content of element (text only) is complete
                     // move to next element
                     else if (storyElement != null && storyElement.IsAtEnd() == true && storyElement.RequiresUserInputToContinue() == false)
+                    {
+                        billboardLoadCalled = true;         // authorized next state
                         ContinueMenuEntrySelected();
+                    }
                 }
             }
         }
@@ -708,6 +711,10 @@ namespace CircuitGame
                                 {
                                     ContinueMenuEntrySelected();
                                 }
+                            }
+                            else
+                            {
+                                ContinueMenuEntrySelected();
                             }
                         }
                     }
