@@ -313,7 +313,7 @@ namespace CircuitGame
             {
                 this.nextMapNode = destinationNode;
 
-                leaveMapNode();
+                if (!moving) leaveMapNode();
 
                 moving = false;
                 // The counter is reset so the next walk starts from the beginning and does not
@@ -521,7 +521,7 @@ namespace CircuitGame
 
                 spriteBatch.Draw(
                     segmentStaticBodyLayerTexture,
-                    this.screenPosition + worm.currentOffsetPosition,
+                    this.screenPosition,
                     null,
                     Color.White,
                     0,
@@ -532,7 +532,7 @@ namespace CircuitGame
 
                 spriteBatch.Draw(
                     segmentStaticColorLayerTexture,
-                    this.screenPosition + worm.currentOffsetPosition,
+                    this.screenPosition,
                     null,
                     color,
                     0,
@@ -543,7 +543,7 @@ namespace CircuitGame
 
                 spriteBatch.Draw(
                     segmentStaticShadowLayerTexture,
-                    this.screenPosition + worm.currentOffsetPosition,
+                    this.screenPosition,
                     null,
                     Color.White,
                     0,
@@ -554,7 +554,7 @@ namespace CircuitGame
 
                 spriteBatch.Draw(
                     segmentStaticEmotionColorLayerTexture,
-                    this.screenPosition + worm.currentOffsetPosition,
+                    this.screenPosition,
                     null,
                     color,
                     0,
@@ -565,7 +565,7 @@ namespace CircuitGame
 
                 spriteBatch.Draw(
                     segmentStaticEmotionLayerTexture,
-                    this.screenPosition + worm.currentOffsetPosition,
+                    this.screenPosition,
                     null,
                     Color.White,
                     0,
