@@ -371,10 +371,9 @@ namespace CircuitGame
             #region Handle OnSelectEntry
             if (input.PlayerInputConfirm(true, null, out playerIndex))
             {
-                // This indexes without a range check, so it relies on the menu having at least one
-                // entry. A Locked entry swallows the confirm: no sound plays and OnSelectEntry is
-                // not called.
-                if (!menuEntries[selectedEntry].Locked) // if locked then "heh heh, locked"
+                // The lock is only checked when selectedEntry points at an existing entry. A Locked
+                // entry swallows the confirm: no sound plays and OnSelectEntry is not called.
+                if (selectedEntry >= menuEntries.Count || !menuEntries[selectedEntry].Locked) // if locked then "heh heh, locked"
                 {
                     GameAudio.PlaySFX(SFXtracks.PlayerPanelUp);
                     OnSelectEntry(selectedEntry, playerIndex);
