@@ -571,8 +571,14 @@ namespace CircuitGame.OtherScreens
 								this.clientDict.Remove((PlayerIndex)this.hostObjectList[i].playerIndex);
 								ipEndPointList.Add((IPEndPoint)this.hostObjectList[i].clientDO.workSocket.LocalEndPoint);
 
-								this.hostObjectList[i].hostToClientDO.workSocket.Disconnect(true);
-								this.hostObjectList[i].clientDO.workSocket.Disconnect(true);
+								if (this.hostObjectList[i].hostToClientDO.workSocket.Connected)
+								{
+									this.hostObjectList[i].hostToClientDO.workSocket.Disconnect(true);
+								}
+								if (this.hostObjectList[i].clientDO.workSocket.Connected)
+								{
+									this.hostObjectList[i].clientDO.workSocket.Disconnect(true);
+								}
 								this.hostObjectList[i].clientDO.workSocket.Close();
 
 								//start listening again...
@@ -988,15 +994,16 @@ namespace CircuitGame.OtherScreens
 							{
 								case MessageTypeEnum.Chat:
 									//text
-									if (this.currentNetworkState == NetworkStateEnum.Host)
+									if ((this.currentNetworkState == NetworkStateEnum.Host) || (this.currentNetworkState == NetworkStateEnum.HostChat))
 									{
 										//host needs to send to all clients
-										AddOutputMessage(hostObject.clientDO.workSocket.RemoteEndPoint.ToString() + ": " + messageObject.messageValue);
-										Talk(MessageTypeEnum.Chat, SubMessageTypeEnum.None, SerializeObject(hostObject.clientDO.workSocket.RemoteEndPoint.ToString() + ": " + messageObject.messageValue), PlayerIndex.One, hostObject.clientDO.workSocket.RemoteEndPoint);
+										string chatText = hostObject.clientDO.workSocket.RemoteEndPoint.ToString() + ": " + Encoding.ASCII.GetString(messageObject.messageValue).TrimEnd('\0');
+										AddOutputMessage(chatText);
+										Talk(MessageTypeEnum.Chat, SubMessageTypeEnum.None, Encoding.ASCII.GetBytes(chatText), PlayerIndex.One, hostObject.clientDO.workSocket.RemoteEndPoint);
 									}
 									else
 									{
-										AddOutputMessage(messageObject.messageValue.ToString());
+										AddOutputMessage(Encoding.ASCII.GetString(messageObject.messageValue).TrimEnd('\0'));
 									}
 									break;
 								case MessageTypeEnum.Event:
@@ -1357,7 +1364,7 @@ namespace CircuitGame.OtherScreens
 					//Listen for next message...
 					try
 					{
-						if (hadTryCatchError == false)
+						if ((hadTryCatchError == false) || handler.Connected)
 						{
 							//always try to reset the buffer
 							handler.BeginReceive(hostObject.clientDO.buffer, 0, DATACHUNK_SIZE, SocketFlags.None, new AsyncCallback(ReceiveDone), hostObject);
@@ -2366,7 +2373,7 @@ namespace CircuitGame.OtherScreens
 				byteList.AddRange(BitConverter.GetBytes(this._energized));
 				byteList.AddRange(BitConverter.GetBytes(this._energizing));
 				byteList.AddRange(BitConverter.GetBytes(this._locked));
-				byteList.AddRange(BitConverter.GetBytes((short)this._owningPlayerIndex));
+				byteList.AddRange(BitConverter.GetBytes(this._owningPlayerIndex.HasValue ? (short)this._owningPlayerIndex.Value : (short)-1));
 				return byteList.ToArray();
 			}
 
@@ -2386,7 +2393,8 @@ namespace CircuitGame.OtherScreens
 				StartingIndex += 1;
 				this._locked = BitConverter.ToBoolean(data, StartingIndex);
 				StartingIndex += 1;
-				this._owningPlayerIndex = (PlayerIndex)BitConverter.ToInt16(data, StartingIndex);
+				short owningIndex = BitConverter.ToInt16(data, StartingIndex);
+				this._owningPlayerIndex = (owningIndex < 0) ? (PlayerIndex?)null : (PlayerIndex)owningIndex;
 				StartingIndex += 2;
 
 				return StartingIndex - tempIndex;
