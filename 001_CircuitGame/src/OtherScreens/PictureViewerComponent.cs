@@ -507,6 +507,7 @@ namespace CircuitGame.OtherScreens
                 {
                     // Dissolve only works on Fade Out and DissolveIn, so no double transitions....
                     pictureEffect.CurrentTechnique = pictureEffect.Techniques["Dissolve"];
+                    pictureEffect.Parameters["xAlphafactor"].SetValue(currentAlphaFactor);
                     screenManager.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, pictureEffect, Matrix.Identity);
                         screenManager.SpriteBatch.Draw(currentImage, screenBoundsRect, sourceRect, currentImageTint);
                     screenManager.SpriteBatch.End();
