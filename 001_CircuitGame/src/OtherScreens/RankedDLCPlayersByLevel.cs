@@ -259,9 +259,10 @@ namespace CircuitGame.OtherScreens
         public void AddUpdatePlayer(string PlayerName, LevelRanking.PlayerTypeEnum playerType, int Score, int ExternalRank)
         {
             // if theres no player, create
-            if (!PlayerLookupDict.ContainsKey(PlayerName))
+            string LookupKey = GetLookupKey(PlayerName, playerType);
+            if (!PlayerLookupDict.ContainsKey(LookupKey))
             {
-                string BestKey = PlayerName;
+                string BestKey = LookupKey;
                 // theres no player, add
                 Player playerObj = null;
 
@@ -269,21 +270,6 @@ namespace CircuitGame.OtherScreens
                 // display name. The Find* helpers locate reference players through that key.
                 if (playerType == LevelRanking.PlayerTypeEnum.FillerPlayer)
                 {
-                    // use keys to order the fillers
-                    switch (PlayerName.ToLower())
-                    {
-                        case "alex":
-                            BestKey = LevelRanking.FILLER_TIM;
-                            break;
-                        case "sam":
-                            BestKey = LevelRanking.FILLER_JP;
-                            break;
-                        case "studio team":
-                            BestKey = LevelRanking.FILLER_MA;
-                            break;
-                        default:
-                            break;
-                    }
                     // add as a filler - so we can control the order
                     playerObj = new Player(Score, BestKey, PlayerName, playerType, ExternalRank);
                 }
@@ -293,15 +279,15 @@ namespace CircuitGame.OtherScreens
                 }
 
 
-                // The dictionary key is BestKey, while the existence check above uses PlayerName.
-                // For renamed fillers the two differ.
+                // The dictionary key is BestKey, which matches the key used by the existence check
+                // above.
                 PlayerLookupDict.Add(BestKey, playerObj);
                 SortedPlayerList.Add(playerObj);
             }
             else
             {
                 // thyere is, update
-                Player playerObj = PlayerLookupDict[PlayerName];
+                Player playerObj = PlayerLookupDict[LookupKey];
                 playerObj.PlayerScore = Score;
                 playerObj.ExternalRank = ExternalRank;
             }
@@ -313,6 +299,24 @@ namespace CircuitGame.OtherScreens
             {
                 SortedPlayerList[ctr].PlayerRank = ranking++;
             }
+        }
+
+        private static string GetLookupKey(string PlayerName, LevelRanking.PlayerTypeEnum playerType)
+        {
+            if (playerType == LevelRanking.PlayerTypeEnum.FillerPlayer)
+            {
+                // use keys to order the fillers
+                switch (PlayerName.ToLower())
+                {
+                    case "alex":
+                        return LevelRanking.FILLER_TIM;
+                    case "sam":
+                        return LevelRanking.FILLER_JP;
+                    case "studio team":
+                        return LevelRanking.FILLER_MA;
+                }
+            }
+            return PlayerName;
         }
 
         public void SetPlayersExternalRank(string PlayerName, int ExternalRank)
