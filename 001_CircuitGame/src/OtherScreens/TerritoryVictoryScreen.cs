@@ -75,7 +75,6 @@ namespace CircuitGame.OtherScreens
         private System.Data.DataTable ResultDataTable = new System.Data.DataTable();
 
         List<TableEntry> tableSorted = new List<TableEntry>(5);
-        int[] _ranks = new int[5] { 0, 1, 2, 3, 4 };
         List<byte> activePlayers;
 
         #endregion Fields
@@ -104,11 +103,6 @@ namespace CircuitGame.OtherScreens
         {
 
             //have, at this point, active player indices indicated
-
-            _ranks[1] = 1;
-            _ranks[2] = 2;
-            _ranks[3] = 3;
-            _ranks[4] = 4;
 
             if (GlobalSettings.GetInstance().activePlayers.Count > 0)
             {
@@ -211,13 +205,7 @@ namespace CircuitGame.OtherScreens
             {
                 if (tableSorted[i].numTiles == tableSorted[i-1].numTiles)
                 {
-                    // Lowers this rank and every later one, so a run of ties keeps the same
-                    // number. _ranks has five slots, so the table may hold at most the header plus
-                    // four players.
-                    for (int j = 4; j >= i; j--)
-                        _ranks[j]--;
-
-                    tableSorted[i].rank = _ranks[i].ToString();
+                    tableSorted[i].rank = tableSorted[i-1].rank;
                 }
             }
         }
