@@ -171,6 +171,7 @@ namespace CircuitGame
                 {
                     keyboardMap[i][PlayerActions.Up] = Keys.None;
                     keyboardMap[i][PlayerActions.Down] = Keys.None;
+                    keyboardMap[i][PlayerActions.Down2] = Keys.None;
                     keyboardMap[i][PlayerActions.Left] = Keys.None;
                     keyboardMap[i][PlayerActions.Right] = Keys.None;
                     keyboardMap[i][PlayerActions.Confirm] = Keys.None;
