@@ -670,9 +670,13 @@ namespace CircuitGame
                     if (input.IsKeyPress(true, Microsoft.Xna.Framework.Input.Keys.Escape, null, out playerIndex))
                     {
                         //we need to start going down from the top (player[3]) 
-                        //to take off the highest PlayerIndex Banner
+                        //to take off the highest keyboard player's Banner
                         for (int i = 3; i >= 0; --i)
                         {
+                            if (this.internalInputTypes[i] != InputTypeEnum.Keyboard)
+                            {
+                                continue;
+                            }
                             if (playersReady[i])
                             {
                                 this.SetPlayerNotReady(i);
@@ -1493,8 +1497,7 @@ namespace CircuitGame
         /// <summary>
         /// The panel height follows the curve 4t² − 3t³ on the way up and 3.6t² − 2.6t³ on the way
         /// down. Both give 0 at t = 0 and 1 at t = 1. A panel counts as fully up once the curve
-        /// reaches ScreenScale. At scale 1 that is t = 1, which after 400 ms of game time gives
-        /// playerMenuY = 512.
+        /// reaches 1, which gives playerMenuY = 512 × ScreenScale.
         /// </summary>
         protected void UpdateMotion(float elapsedTime)
         {
@@ -1507,9 +1510,9 @@ namespace CircuitGame
 
                     //taken from LevelScreen
                     float h01 = 4 * (t) * (t) - 3 * (t * t * t);
-                    if (h01 >= GlobalSettings.ScreenScale)
+                    if (h01 >= 1.0f)
                     {
-                        h01 = GlobalSettings.ScreenScale;
+                        h01 = 1.0f;
 
                         this.playersMenuRising[i] = false;
                         this.playersInitialized[i] = true;
