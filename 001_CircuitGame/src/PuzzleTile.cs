@@ -779,8 +779,7 @@ namespace CircuitGame
 		public void rotate(float degrees, bool walkEnergy)
         {
             angle += MathHelper.ToRadians(degrees);
-            if (rotateDirection == 0)
-                rotateDirection = 1;
+            rotateDirection = 1;
 
             CompleteRotation(walkEnergy);
         }
@@ -870,6 +869,7 @@ namespace CircuitGame
             {
                 rotating = true;
                 startAngle = angle;
+                this.rotateDirection = rotateDirection;
                 goalAngle = startAngle + MathHelper.ToRadians(rotateDirection * degrees);
 
                 rotateTimeTotal = rotateTime;
@@ -1205,6 +1205,7 @@ namespace CircuitGame
                     animatedTileBackground = new AnimSpriteWithFramePersistance(BackgroundAssetLoader.GetTexture("board/tile_killer/killer_tile_ss"), 160, 160, 0.5f, 0.5f, 0.75f);
                     break;
                 default:
+                    animatedTileBackground = null;
                     break;
             }
         }
