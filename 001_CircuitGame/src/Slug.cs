@@ -48,7 +48,7 @@ namespace CircuitGame
         public Vector2 ScreenPositionTL //top left of texture position on screen
         {
             get { return new Vector2(screenPositionC.X - Slug.texture.Width / 2, screenPositionC.Y - Slug.texture.Height / 2); }
-            set { screenPositionC = new Vector2(screenPositionTL.X + Slug.texture.Width, screenPositionTL.Y + Slug.texture.Height); }
+            set { screenPositionC = new Vector2(value.X + Slug.texture.Width / 2, value.Y + Slug.texture.Height / 2); }
         }
         private Vector2 screenPositionTL = Vector2.Zero;
 

@@ -62,7 +62,7 @@ namespace CircuitGame
         public Vector2 screenPositionTL
         {
             get { return new Vector2(screenPosition.X - texture.Width / 2, screenPosition.Y - texture.Height / 2); }
-            set { screenPosition = new Vector2(screenPositionTL.X + texture.Width, screenPositionTL.Y + texture.Height); }
+            set { screenPosition = new Vector2(value.X + texture.Width / 2, value.Y + texture.Height / 2); }
         }
 
         #endregion
