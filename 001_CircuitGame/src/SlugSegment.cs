@@ -62,6 +62,16 @@ namespace CircuitGame
                 segmentTextures = new Texture2D[NUM_SEGMENT_COLORS];
                 segmentTextures[0] = CommonFileRoutines.BackgroundAssetLoader.GetTexture("slug_segment02_fpo");                
             }
+            if (segmentTexturesSecondary == null)
+            {
+                segmentTexturesSecondary = new Texture2D[NUM_SEGMENT_COLORS];
+                segmentTexturesSecondary[0] = CommonFileRoutines.BackgroundAssetLoader.GetTexture("slug_segment02_fpo");
+            }
+            if (segmentTexturesTertiary == null)
+            {
+                segmentTexturesTertiary = new Texture2D[NUM_SEGMENT_COLORS];
+                segmentTexturesTertiary[0] = CommonFileRoutines.BackgroundAssetLoader.GetTexture("slug_segment02_fpo");
+            }
             if (segmentHighlightTextures == null)
             {
                 segmentHighlightTextures = new Texture2D[NUM_SEGMENT_COLORS];
