@@ -179,9 +179,9 @@ namespace CircuitGame
                         {
                             Vector2 diff = worm.ScreenPosition - screenPosition;
                             float distance = (float)Math.Sqrt(diff.X * diff.X + diff.Y * diff.Y);
-                            // Trap radius is 10 plus offset in screen units; each worm in range is
-                            // trapped in turn, so the last one checked wins.
-                            if (distance < radius + radiusOffset)
+                            // Trap radius is 10 plus offset in screen units; only the first worm
+                            // trapped is held.
+                            if (trappedWorm == null && distance < radius + radiusOffset)
                             {
                                 trapWorm(worm);
                             }
