@@ -31,13 +31,12 @@ namespace CircuitGame.Transitions
             private set
             {
                 // True only when the value actually changes. Setting true twice raises the event
-                // once, but a change back to false also raises it, including from Reset after a
-                // finished run.
+                // once, and a change back to false, such as from Reset, does not raise it.
                 Boolean old_isDone = _isDone != value;
 
                 _isDone = value;
 
-                if (old_isDone && TransitionDoneEvent != null)
+                if (old_isDone && value && TransitionDoneEvent != null)
                 {
                     TransitionDoneEvent(this, null);
                 }
