@@ -27,7 +27,7 @@ namespace CircuitGame.Transitions
 
                 this._isDone = value;
 
-                if (changed && this.TransitionDoneEvent != null)
+                if (changed && value && this.TransitionDoneEvent != null)
                 {
                     TransitionDoneEvent(this, null);
                 }
