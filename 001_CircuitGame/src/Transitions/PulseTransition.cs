@@ -25,7 +25,7 @@ namespace CircuitGame.Transitions
         private Vector2 _textureBPosition = Vector2.Zero;
         private Vector2 _textureAOrigin = Vector2.Zero;
         private Vector2 _textureBOrigin = Vector2.Zero;
-        private Vector2 _scale = Vector2.Zero;
+        private Vector2 _scale = Vector2.One;
         private Color currentTextureATint = Color.White;
         private Color currentTextureBTint = Color.White;
 
@@ -319,7 +319,7 @@ namespace CircuitGame.Transitions
         /// </summary>
         public Vector2 scale
         {
-            // None of the constructors set this, so it stays Vector2.Zero until assigned. It is
+            // None of the constructors set this, so it stays Vector2.One until assigned. It is
             // used only in position mode, where both textures share it. In rectangle mode the
             // rectangle size decides the scale instead.
             get { return _scale; }
