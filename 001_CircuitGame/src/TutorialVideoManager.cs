@@ -257,6 +257,11 @@ namespace CircuitGame
         public override void Start()
         {
             this.isStoppedAtEnd = false;
+            this.isDone = false;
+            if (this.indicesPausedList != null)
+            {
+                this.indicesPausedList.Clear();
+            }
             base.Start();
         }
         
