@@ -135,6 +135,10 @@ namespace CircuitGame
                     {
                         video = CommonFileRoutines.VideoAssetLoader.GetOrLoadVideo(videoFileLocation);
                     }
+                    else
+                    {
+                        video = null;
+                    }
                     
                     // One player is kept per manager; changing the file reuses it.
                     if (vidPlayer == null)
@@ -595,7 +599,7 @@ namespace CircuitGame
 
                 if (holdLastFrame || currentState != MediaState.Stopped)
                 {
-                    if (firstFrameAcquired || lastFrameAcquired || showPreVideoImage)
+                    if ((firstFrameAcquired || lastFrameAcquired || showPreVideoImage) && frameTexture != null)
                     {
                         spriteBatch.Draw(frameTexture, rectangle, Color.White);
                     }
