@@ -10,8 +10,8 @@ using Xunit;
 namespace CircuitGame.Tests
 {
     /// <summary>
-    /// Rules the jobs rest on that their own tests don't reach: a fourth player's menu input and
-    /// the death burst's fade.
+    /// Rules the jobs rest on that their own tests don't reach: a fourth player's menu input, the
+    /// death burst's fade and the versus results' shared ranks.
     /// </summary>
     [Collection("Game")]
     public class PlayRulesTests
@@ -60,6 +60,25 @@ namespace CircuitGame.Tests
             Assert.True(alphas.Count >= 3, string.Join(",", alphas));
             Assert.Equal(new byte[] { 155, 55, 0 }, alphas.Take(3));
             Assert.All(alphas.Skip(3), a => Assert.Equal(0, a));
+        }
+
+        [Fact]
+        public void FourVersusPlayersInTwoTiedPairsShareTheirRanksOnTheResults()
+        {
+            FieldInfo table = typeof(TerritoryVictoryScreen).GetField("tableSorted", BindingFlags.NonPublic | BindingFlags.Instance);
+            string[] ranks = runner.Do(() =>
+            {
+                GlobalSettings.GetInstance().activePlayers.Clear();
+                for (byte i = 0; i < 4; i++)
+                    GlobalSettings.GetInstance().activePlayers.AddPlayer(i);
+                TerritoryVictoryScreen results = new TerritoryVictoryScreen(0, new short[] { 50, 20, 50, 20 }, new short[4], 140, null);
+                results.Initialize();
+                GameAudio.undimVoulme();
+                GlobalSettings.GetInstance().activePlayers.Clear();
+                GlobalSettings.GetInstance().activePlayers.AddPlayer(0);
+                return ((List<TableEntry>)table.GetValue(results)).Skip(1).Select(e => e.rank).ToArray();
+            });
+            Assert.Equal(new[] { "1", "1", "3", "3" }, ranks);
         }
     }
 }

@@ -51,6 +51,29 @@ namespace CircuitGame.Tests
         }
 
         [Fact]
+        public void AProfileKeptAsXmlIsLoadedAtStartInsteadOfANewOne()
+        {
+            float before = runner.Do(() => DataManagement.GetGameOptionFloat("musicVolume"));
+            float changed = before == 0.3f ? 0.4f : 0.3f;
+            try
+            {
+                runner.Do(() =>
+                {
+                    // Slot 0 holds the profile as XML, which the binary reader turns down.
+                    DataManagement.SetGameOption("musicVolume", changed);
+                    Assert.True(StoredData.UpdateData(0, DataManagement.CurrentGameData.ToString()));
+                    DataManagement.SetGameOption("musicVolume", before);
+                    DataManagement.DeviceCreated();
+                });
+                Assert.Equal(changed, runner.Do(() => DataManagement.GetGameOptionFloat("musicVolume")));
+            }
+            finally
+            {
+                runner.Do(() => { DataManagement.SetGameOption("musicVolume", before); DataManagement.Save(false); });
+            }
+        }
+
+        [Fact]
         public void SwitchesAreReadAsPairsAndAnUnknownSwitchIsSkippedWithItsValue()
         {
             GameStateManagementGame game = ReadSwitches("/s", "on", "/LS", "off", "/cu", "off", "/c", "on", "/h", "steam");

@@ -204,7 +204,7 @@ namespace CircuitGame.Tests
         }
 
         [Fact]
-        public void CooperativeStoryWithTwoPlayersSkipsTheIntroAndTheSecondLevelsBarrierBouncesAPlayerBack()
+        public void CooperativeStoryWithTwoPlayersSkipsTheIntroBothMoveOnTheMapAndTheSecondLevelsBarrierBouncesAPlayerBack()
         {
             ToMainMenu();
             runner.Do(GameRunner.NewProfile);
@@ -230,9 +230,12 @@ namespace CircuitGame.Tests
             runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => GameRunner.ManagerState(manager) == "ManagingBillboardMap", 1200));
             AreaMapData map = runner.Do(() => AreaMapData.GetInstance());
-            Assert.True(runner.RunUntil(() => map.playerAvatars.Count == 2 && !map.playerAvatars.First().Value.isSpawning(), 600));
+            Assert.True(runner.RunUntil(() => map.playerAvatars.Count == 2 && map.playerAvatars.Values.All(a => !a.isSpawning()), 600));
             runner.Do(() => map.TriggerEventsOnCompletion(map.areaNodes[Area.AreaOne][0], false));
-            runner.Hold(Keys.Down, 3);
+            // Player 2's down (S) moves its own avatar, and the other with it, to 01.02.
+            MapCreature second = map.playerAvatars.ElementAt(1).Value;
+            runner.Hold(Keys.S, 3);
+            Assert.True(runner.RunUntil(() => second.currentMapNode == map.areaNodes[Area.AreaOne][1], 300));
             runner.RunFrames(60);
             runner.Hold(Keys.Enter, 3);
             Assert.True(runner.RunUntil(() => TopIs<EliminationRoomGame>(), 900));
