@@ -347,7 +347,7 @@ namespace CircuitGame
          * all of the parsing stops with anything unexpected. Unexpected is anything that's off from the above pattern.
          * A few extra characters at the end of the file could be OK, but I don't code that way
          * 
-         * Reader will read the number of lines (not including header) and allocate an array of that size
+         * Reader will read the number of lines and allocate an array of that size
          *
          */
         private void ReadInputsFromFile(string file)
@@ -378,7 +378,7 @@ namespace CircuitGame
             if (numInputs == 0)
                 return;
 
-            // first line is going to be headers, I don't use them though, just need them there
+            // there is no header line: the first line is checked here and parsed below like the rest
             string[] substrings = lines[0].Split( '\t' );
 
             if (substrings.Length == 0)

@@ -348,8 +348,8 @@ namespace CircuitGame.OtherScreens
                     MessageBoxScreen msgBox = new MessageBoxScreen("Your computer may not support playing this game in fullscreen.\r\n\r\nWould you like to continue with setting to fullscreen, anyway?",
                                 true);
                     ScreenManager.AddScreen(msgBox, null);
-                    // Accepting here undoes the full-screen switch and reapplies the display from
-                    // the options.
+                    // The failed switch has already turned the option off; accepting turns it back
+                    // on and reapplies the display from the options, which keeps full screen.
                     msgBox.Accepted += (dummy, fail) =>
                     {
                         DataManagement.CurrentGameData.Options.ToggleBoolValue("fullScreenEnabled");//toggle it back
