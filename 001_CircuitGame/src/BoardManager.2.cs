@@ -1,6 +1,0 @@
-using Microsoft.Xna.Framework;
-using CircuitGame.HelperRoutines;
-
-namespace CircuitGame
-{
-}
