@@ -562,7 +562,7 @@ namespace CircuitGame
         /// <summary>
         /// Cycles territoryMode from Campaign up to Single and then back to Campaign.
         /// </summary>
-        void FrobnicateMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void TerritoryModeMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             territoryMode = territoryMode + 1;
             if (territoryMode > TerritoryMode.Single)

@@ -140,13 +140,13 @@ namespace CircuitGame
             // Several entries are wired to handlers but never added to MenuEntries, so only the
             // entries added below can be reached.
             wormLengthMenuEntry.Selected += wormLengthMenuEntrySelected;
-            grindingMenuEntry.Selected += LanguageMenuEntrySelected;
-            doubleKillMenuEntry.Selected += FrobnicateMenuEntrySelected;
-            otpMenuEntry.Selected += ElfMenuEntrySelected;
+            grindingMenuEntry.Selected += GrindingMenuEntrySelected;
+            doubleKillMenuEntry.Selected += DoubleKillMenuEntrySelected;
+            otpMenuEntry.Selected += OneTimePulseMenuEntrySelected;
             wrapAroundMenuEntry.Selected += WrapAroundMenuEntrySelected;
             energyBarMenuEntry.Selected += EnergyBarMenuEntrySelected;
             energyBarPenaltyMenuEntry.Selected += EnergyBarPenaltyMenuEntrySelected;
-            infiniteLivesMenuEntry.Selected += InfiniteLivesMenuEntryMenuEntrySelected;
+            infiniteLivesMenuEntry.Selected += InfiniteLivesMenuEntrySelected;
             // Select, increment and decrement all toggle the same option, so left and right both
             // flip it.
             checkUpdatesMenuEntry.Selected += CheckVersionSelected;
@@ -275,7 +275,7 @@ namespace CircuitGame
         /// <summary>
         /// Event handler for when the Grinding Slowdown menu entry is selected.
         /// </summary>
-        void LanguageMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void GrindingMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             DataManagement.CurrentGameData.Options.ToggleBoolValue("grindingSlowDown");
             this.SetMenuEntryText();
@@ -462,12 +462,12 @@ namespace CircuitGame
             DataManagement.Save();
         }
 
-        void FrobnicateMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void DoubleKillMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             this.SetMenuEntryText();
         }
 
-        void ElfMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void OneTimePulseMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             DataManagement.CurrentGameData.Options.ToggleBoolValue("onetimePulse");
             this.SetMenuEntryText();
@@ -492,7 +492,7 @@ namespace CircuitGame
             this.SetMenuEntryText();
         }
 
-        void InfiniteLivesMenuEntryMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void InfiniteLivesMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             DataManagement.CurrentGameData.Options.ToggleBoolValue("infiniteLives");
 

@@ -41,17 +41,17 @@ namespace CircuitGame.OtherScreens
             MenuEntry videosMenu = new MenuEntry("Videos...");
             // This entry is built and given a handler, but it is never added to MenuEntries.
             MenuEntry conceptArtMenu = new MenuEntry("Concept Art");
-            MenuEntry playIntroEntry = new MenuEntry("Credits");
+            MenuEntry creditsEntry = new MenuEntry("Credits");
             // Credits stay locked while there is no story data or the creditsShown option is not
             // yet set.
-            playIntroEntry.Locked = isCreditsLocked();
+            creditsEntry.Locked = isCreditsLocked();
 
             videosMenu.Selected += videosMenuEntry_Selected;
             conceptArtMenu.Selected += conceptArtMenuEntry_Selected;
-            playIntroEntry.Selected += creditsMenuEntry_Selected;
+            creditsEntry.Selected += creditsMenuEntry_Selected;
 
             MenuEntries.Add(videosMenu);
-            MenuEntries.Add(playIntroEntry);
+            MenuEntries.Add(creditsEntry);
 
             // The leaderboard entry exists only when the game host is Steam.
             switch (GlobalSettings.gameHostType)
