@@ -1524,17 +1524,17 @@ namespace CircuitGame
                 #region Draw Puzzle Energize Burst
                 else if (this.energyBurst)
                 {
-                    Vector2 ogScale = Vector2.Zero;
-                    Rectangle origin = SharedTextureContent.infectionBurstAnimation.SourceRect;
-                    ogScale.X = origin.Width / 2;
-                    ogScale.Y = origin.Height / 2;
+                    Vector2 burstOrigin = Vector2.Zero;
+                    Rectangle burstSourceRect = SharedTextureContent.infectionBurstAnimation.SourceRect;
+                    burstOrigin.X = burstSourceRect.Width / 2;
+                    burstOrigin.Y = burstSourceRect.Height / 2;
 
                     spriteBatch.Draw(SharedTextureContent.infectionBurstAnimation.currentTexture,
                         this.energyBurstPosition,
                         SharedTextureContent.infectionBurstAnimation.SourceRect,
                         Color.White,
                         this.energyBurstRotate,
-                            ogScale,
+                            burstOrigin,
                             this.energyBurstScale,
                             this.energyBurstSE,
                             0);
@@ -1834,9 +1834,9 @@ namespace CircuitGame
                     tempColorMove.A = puzzleTile.moveFlashcolor.B;
 
                     tempColorMove = CommonGraphicRoutines.PreMultiplyAlpha(tempColorMove);
-                    // The lock icon grows by the absolute value of idiotElapseMS on top of the
+                    // The lock icon grows by the absolute value of idiotElapsedSeconds on top of the
                     // tile scale.
-                    float idiotOffset = Math.Abs(puzzleTile.idiotElapseMS);
+                    float idiotOffset = Math.Abs(puzzleTile.idiotElapsedSeconds);
                     Vector2 idiotScale = Vector2.Zero;
                     idiotScale.X = puzzleTile.scale.X + idiotOffset;
                     idiotScale.Y = puzzleTile.scale.Y + idiotOffset;

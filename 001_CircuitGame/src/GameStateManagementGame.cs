@@ -269,8 +269,7 @@ namespace CircuitGame
             {
                 // Steam start-up is driven by the /console switch. If it throws, the exception is
                 // swallowed and gameHostType keeps its prior value.
-                bool useSteam = showDebugConsoleWindow;
-                bool steamCommunityUsed = GameStateData.HostInterface.InitalizeSteam(useSteam);
+                bool steamCommunityUsed = GameStateData.HostInterface.InitalizeSteam(showDebugConsoleWindow);
                 // The host type is set to None whatever InitalizeSteam returns.
                 GlobalSettings.gameHostType = GameHostTypeEnum.None;
             }

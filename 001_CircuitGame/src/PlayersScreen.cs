@@ -880,8 +880,8 @@ namespace CircuitGame
 
             // The panel parameter advances by elapsed milliseconds divided by 400, so one full
             // rise or fall takes 400 ms of game time.
-            float numSeconds = gameTime.ElapsedGameTime.Milliseconds / 400.0f;
-            UpdateMotion(numSeconds);
+            float riseStep = gameTime.ElapsedGameTime.Milliseconds / 400.0f;
+            UpdateMotion(riseStep);
 
             int initializedCount;
             // hasAdvanced keeps the launch from repeating on each frame while a confirmation box

@@ -218,7 +218,7 @@ namespace CircuitGame
             set { tryUnmovable = value; }
         }
 
-        public float idiotElapseMS = 0;
+        public float idiotElapsedSeconds = 0;
         public Color moveFlashcolor = Color.White;
         #endregion
 
@@ -598,15 +598,15 @@ namespace CircuitGame
             float idiotFlashStep;
             if (tryUnmovable) //tile engine not unmovable
             {
-                idiotElapseMS += gameTime.ElapsedGameTime.Milliseconds / 1000f;
+                idiotElapsedSeconds += gameTime.ElapsedGameTime.Milliseconds / 1000f;
                 // The blue channel fades from full to 0 over idiotFlashRate seconds, and then the
                 // flag clears. Milliseconds holds only the millisecond part of the frame time, so
                 // it stays below one second.
-                idiotFlashStep = (idiotElapseMS / idiotFlashRate) > 1f ? 1f : 1.0f - idiotElapseMS / idiotFlashRate;
+                idiotFlashStep = (idiotElapsedSeconds / idiotFlashRate) > 1f ? 1f : 1.0f - idiotElapsedSeconds / idiotFlashRate;
                 moveFlashcolor.B = (byte)(255 * idiotFlashStep);
                 if (idiotFlashStep >= 1f)
                 {
-                    idiotElapseMS = 0;
+                    idiotElapsedSeconds = 0;
                     tryUnmovable = false;
                 }
             }

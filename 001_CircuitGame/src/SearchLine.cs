@@ -985,17 +985,16 @@ namespace CircuitGame
                                             if (!allEnergyObtained())
                                             {
                                                 //check if within absorbradius
-                                                Vector2 topLeftAbsorbRadius = bottomRight - topLeft;
+                                                Vector2 halfDiagonal = bottomRight - topLeft;
 
-                                                topLeftAbsorbRadius = (bottomRight - topLeft) / 2;
-                                                // Despite its name, this is the centre of the sprite
-                                                // rectangle. The half-diagonal above is the base
-                                                // absorb radius.
-                                                Vector2 bottomRightAbsorbRadius = topLeft + ((bottomRight - topLeft) / 2);
-                                                Vector2 radiusBetweenCenters = worm.centerPosition - bottomRightAbsorbRadius;
+                                                halfDiagonal = (bottomRight - topLeft) / 2;
+                                                // The centre of the sprite rectangle. The half-diagonal
+                                                // above is the base absorb radius.
+                                                Vector2 spriteCentre = topLeft + ((bottomRight - topLeft) / 2);
+                                                Vector2 radiusBetweenCenters = worm.centerPosition - spriteCentre;
 
                                                 float radiusBetweenCentersLength = (float)Math.Sqrt(((radiusBetweenCenters.X * radiusBetweenCenters.X) + (radiusBetweenCenters.Y * radiusBetweenCenters.Y)));
-                                                float absorbLength = (float)Math.Sqrt(((topLeftAbsorbRadius.X * topLeftAbsorbRadius.X) + (topLeftAbsorbRadius.Y * topLeftAbsorbRadius.Y)));
+                                                float absorbLength = (float)Math.Sqrt(((halfDiagonal.X * halfDiagonal.X) + (halfDiagonal.Y * halfDiagonal.Y)));
 
                                                 int energyFinAbsorbLength = 18;
 

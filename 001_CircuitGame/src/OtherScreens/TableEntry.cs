@@ -111,8 +111,8 @@ namespace CircuitGame.OtherScreens
 
 			Vector2 origin;
 			
-			float XIncrement = 229f;
-			float YIncrement = 49f;
+			float firstRowY = 229f;
+			float rowSpacing = 49f;
 			float scale = 1.0f;
 			if (row == 0)
 			{
@@ -140,27 +140,26 @@ namespace CircuitGame.OtherScreens
 			yo = font.MeasureString(toDraw);
 			origin = yo * .5f;
 
-			// The row's Y position is 229 + 49 × row, so row 1 sits at 278. The name XIncrement is
-			// misleading, since the value is used for Y.
-			batch.DrawString(font, toDraw, new Vector2(231, XIncrement + YIncrement * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
+			// The row's Y position is 229 + 49 × row, so row 1 sits at 278.
+			batch.DrawString(font, toDraw, new Vector2(231, firstRowY + rowSpacing * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
 			yo = font.MeasureString(PlayerName);
 			origin = yo * .5f;
 
-			batch.DrawString(font, PlayerName, new Vector2(420, XIncrement + YIncrement * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
+			batch.DrawString(font, PlayerName, new Vector2(420, firstRowY + rowSpacing * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
 			yo = font.MeasureString(InfectionSpread);
 			origin = yo * .5f;
 
-			batch.DrawString(font, InfectionSpread, new Vector2(655, XIncrement + YIncrement * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
+			batch.DrawString(font, InfectionSpread, new Vector2(655, firstRowY + rowSpacing * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
 			if (Medal != null)
 			{
 				origin = new Vector2(Medal.Width, Medal.Height) * .5f;
 				// The medal is drawn at 955 and the win count at 905, so the two can overlap when
 				// both are present.
-				batch.Draw(Medal, new Vector2(955, XIncrement + YIncrement * row), null, Color.White, 0, origin, MedalScale, SpriteEffects.None, 0);
+				batch.Draw(Medal, new Vector2(955, firstRowY + rowSpacing * row), null, Color.White, 0, origin, MedalScale, SpriteEffects.None, 0);
 			}
 			yo = font.MeasureString(TotalWinCount);
 			origin = yo * .5f;
-			batch.DrawString(font, TotalWinCount, new Vector2(905, XIncrement + YIncrement * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
+			batch.DrawString(font, TotalWinCount, new Vector2(905, firstRowY + rowSpacing * row), PlayerColor, 0, origin, scale, SpriteEffects.None, 0);
 		}
 	} // class TableEntry
 } // namespace
