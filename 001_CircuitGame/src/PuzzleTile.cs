@@ -77,7 +77,7 @@ namespace CircuitGame
         }
 
         private bool energizingFromWrappedNeighbor = false;
-        public bool Efwn
+        public bool EnergizingFromWrappedNeighbor
         {
             get { return energizingFromWrappedNeighbor; }
         }
@@ -928,7 +928,7 @@ namespace CircuitGame
                         foreach (PuzzleTile tile in connectedTiles)
                         {
                             // Marks a tile that is reached across the wrap-around edge; the flag
-                            // is read through Efwn.
+                            // is read through EnergizingFromWrappedNeighbor.
                             if (WrapNeighborX == tile || WrapNeighborY == tile)
                             {
                                 tile.energizingFromWrappedNeighbor = true;

@@ -12,7 +12,7 @@ namespace CircuitGame
     {
         public Texture2D backgroundTexture;
 
-        protected Timer cu = new Timer(100);
+        protected Timer fadeTimer = new Timer(100);
         protected string backgroundImagePath = String.Empty;
 
         public virtual bool AllowSkip(StorySkipTypeEnum storySkipType)
@@ -37,7 +37,7 @@ namespace CircuitGame
          public virtual void Reset()
         {
             // A new timer is created, so elapsed time starts again from zero on the next Start.
-            this.cu = new Timer(100);
+            this.fadeTimer = new Timer(100);
         }
              
         //This is called on show so thatb the Update wont go on prior to start 

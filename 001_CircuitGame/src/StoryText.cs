@@ -57,17 +57,17 @@ namespace CircuitGame
                     // The background stays hidden for fadeDelay seconds, then fades in linearly
                     // over fadeTime. With a delay of 1 and a fade time of 2, at 2 seconds alpha is
                     // 127. Once all text is shown it is fully opaque at once.
-                    if (!this.IsAtEnd() && (fadeDelay > this.cu.getTimeElapsed()))
+                    if (!this.IsAtEnd() && (fadeDelay > this.fadeTimer.getTimeElapsed()))
                     {
                         newColor.A = (byte)0;
                     }
-                    else if (this.IsAtEnd() || ((fadeDelay + fadeTime) < this.cu.getTimeElapsed()))
+                    else if (this.IsAtEnd() || ((fadeDelay + fadeTime) < this.fadeTimer.getTimeElapsed()))
                     {
                         newColor.A = (byte)255;
                     }
                     else
                     {
-                        float newTimeElapsed = this.cu.getTimeElapsed() - fadeDelay;
+                        float newTimeElapsed = this.fadeTimer.getTimeElapsed() - fadeDelay;
                         newColor.A = (byte)((newTimeElapsed / fadeTime) * 255);
                     }
                     // The colour is premultiplied because XNA 4 sprite batches blend premultiplied
@@ -107,7 +107,7 @@ namespace CircuitGame
             try
             {
                 // The fade timing counts from Start, not from construction.
-                this.cu.StartTimer();
+                this.fadeTimer.StartTimer();
                 base.Start();
             }
             catch (Exception)
@@ -157,7 +157,7 @@ namespace CircuitGame
         {
             try
             {
-                this.cu.Update(gameTime);
+                this.fadeTimer.Update(gameTime);
                 base.Update(gameTime);
             }
             catch (Exception)

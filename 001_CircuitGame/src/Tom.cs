@@ -1724,8 +1724,7 @@ namespace CircuitGame
 
         public void MoveToNode( Node destinationNode )
         {
-            Vector2 rounter = destinationNode.screenPositionC;
-            Move( rounter, new Vector2() );
+            Move( destinationNode.screenPositionC, new Vector2() );
         }
 
         public void SetCurrentEmotion( EmotionEnum emotion )
@@ -2290,18 +2289,18 @@ namespace CircuitGame
                             // Band (bounce) movement: velocity falls from barrierStartingVelocity
                             // to 0 along a squared-time curve. For example, with moveTime 0.15,
                             // transitionTime reaches about 0.39 (about 0.19 s of frames) before
-                            // navigator clamps to 1.
+                            // easeFraction clamps to 1.
                             transitionTime += (float)gameTime.ElapsedGameTime.TotalSeconds * 2;
 
                             float t = (float)Math.Pow((double)transitionTime,2);
 
-                            float navigator = t / moveTime;
+                            float easeFraction = t / moveTime;
 
-                            navigator = MathHelper.Clamp(navigator, 0f, 1f);
+                            easeFraction = MathHelper.Clamp(easeFraction, 0f, 1f);
 
-                            float lereva = MathHelper.Lerp(barrierStartingVelocity, 0f, navigator);
+                            float easedBandSpeed = MathHelper.Lerp(barrierStartingVelocity, 0f, easeFraction);
 
-                            moveBandStartingVelocity = barrierMoveDirection * lereva;
+                            moveBandStartingVelocity = barrierMoveDirection * easedBandSpeed;
 
                             Vector2.Distance(screenPosition, moveGoalScreenPosition);
                             // The band ends when the Tom is within 10 pixels of its goal or when

@@ -94,7 +94,6 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // to their normal look.
             this.BillboardMap.DimSchematics();
             this.OnMapExitedOnComplete(this, null);
-            Vector2 eser = CurrentBillboadScreenPosition;
 
             // The arrows are drawn at the billboard's own offset (1004, 71), the same values
             // passed to the base constructor.

@@ -75,7 +75,6 @@ namespace CircuitGame.GameScreens.BillboardScreens
             // record the played flag and award the achievement, then save, so the flag persists.
             BillboardMap.DimSchematics();
             OnMapExitedOnComplete(this, null);
-            Vector2 pos = CurrentBillboadScreenPosition;
 
             arrowFlickerOnTransition = 
                 new FlickerTransition(screenManager.SpriteBatch, new Vector2(666, 553),
