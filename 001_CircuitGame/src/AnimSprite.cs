@@ -479,7 +479,7 @@ namespace CircuitGame
             this.frame = 0;
             this.playOnce = true;
             this.playing = true;
-            this.playDelay = (double)playDelay;
+            this.playDelay = playDelay;
             this.transition = (animTransitionMethod != null) && (animTransitionFrame > 0);
                         
         }

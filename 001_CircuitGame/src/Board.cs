@@ -537,13 +537,13 @@ namespace CircuitGame
             
             // Spacing between node rows across the safe box. Each dimension must be at least 2, or
             // the divisor is zero.
-            rowSize = (int)((ScreenSafe.safeBox.BR.Y - ScreenSafe.safeBox.TL.Y) / ((int)dimY - 1));
-            columnSize = (int)((ScreenSafe.safeBox.BR.X - ScreenSafe.safeBox.TL.X) / ((int)dimX - 1));
+            rowSize = (int)((ScreenSafe.safeBox.BR.Y - ScreenSafe.safeBox.TL.Y) / (dimY - 1));
+            columnSize = (int)((ScreenSafe.safeBox.BR.X - ScreenSafe.safeBox.TL.X) / (dimX - 1));
 
             // Same spacing kept as a float. rowSize and columnSize above are truncated to whole
             // pixels.
-            nodeDistY = (ScreenSafe.safeBox.BR.Y - ScreenSafe.safeBox.TL.Y) / ((int)dimY - 1);
-            nodeDistX = (ScreenSafe.safeBox.BR.X - ScreenSafe.safeBox.TL.X) / ((int)dimX - 1);
+            nodeDistY = (ScreenSafe.safeBox.BR.Y - ScreenSafe.safeBox.TL.Y) / (dimY - 1);
+            nodeDistX = (ScreenSafe.safeBox.BR.X - ScreenSafe.safeBox.TL.X) / (dimX - 1);
             
 
             rowPos = 0;

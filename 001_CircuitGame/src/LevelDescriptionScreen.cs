@@ -314,12 +314,12 @@ namespace CircuitGame
                             if (storyElement.IsAtEnd() == false && fadeDelayBillboard > fadeTimer.getTimeElapsed())
                             {
                                 // do nothing...don't show image until time has passed
-                                fontColor.A = (byte)((float)0);
+                                fontColor.A = 0;
                             }
                             else if (storyElement.IsAtEnd() || (fadeDelayBillboard + fadeTimeBillboard) < fadeTimer.getTimeElapsed())
                             {
                                 // Text is gone completely...Show full
-                                fontColor.A = (byte)((float)255);
+                                fontColor.A = 255;
                             }
                             else
                             {
@@ -419,12 +419,12 @@ namespace CircuitGame
                                         if (storyText.textLines[line_index].delayTime > fadeTimer.getTimeElapsed())
                                         {
                                             // do nothing...don't show text until time has passed
-                                            fontColor.A = (byte)((float)0);
+                                            fontColor.A = 0;
                                         }
                                         else if ((storyText.textLines[line_index].delayTime + fadeTime) < fadeTimer.getTimeElapsed())
                                         {
                                             // Text is gone completely...Show full
-                                            fontColor.A = (byte)((float)255);
+                                            fontColor.A = 255;
                                         }
                                         else
                                         {
@@ -479,12 +479,12 @@ namespace CircuitGame
                                         if (storyText.textLines[line_index].delayTime > fadeTimer.getTimeElapsed())
                                         {
                                             // do nothing...don't show text until time has passed
-                                            fontColor.A = (byte)((float)0);
+                                            fontColor.A = 0;
                                         }
                                         else if ((storyText.textLines[line_index].delayTime + fadeTime) < fadeTimer.getTimeElapsed())
                                         {
                                             // Text is gone completely...Show full
-                                            fontColor.A = (byte)((float)255);
+                                            fontColor.A = 255;
                                         }
                                         else
                                         {

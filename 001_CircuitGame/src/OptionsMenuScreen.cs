@@ -650,15 +650,15 @@ namespace CircuitGame
             if (!GameAudio.AudioEnabled)
             {
                 spriteBatch.DrawString(ScreenManager.menuFont30, MSG_AUDIOWARNING, new Vector2(VARIABLE_WIDTH,
-                    (int)baseY - 50), Color.Gray, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+                    baseY - 50), Color.Gray, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
             }
             spriteBatch.Draw(energyBarBg, new Vector2(
                   VARIABLE_WIDTH
-                  , (int)baseY), null, Color.White, 0,
+                  , baseY), null, Color.White, 0,
                 new Vector2(0, (int)(energyBarBg.Height / 2)), Vector2.One,
                 SpriteEffects.None, 0.2f);
             spriteBatch.Draw(energyBar, new Vector2(
-                  VARIABLE_WIDTH + 4, (int)baseY), null, Color.LightBlue, 0,
+                  VARIABLE_WIDTH + 4, baseY), null, Color.LightBlue, 0,
                 new Vector2(0, (int)(energyBar.Height / 2)), new Vector2((float)DataManagement.GetGameOptionFloat("musicVolume") / 2.0f, 1.0f),
                 SpriteEffects.None, 0.21f);
 
@@ -666,11 +666,11 @@ namespace CircuitGame
             baseY += 55;
             spriteBatch.Draw(energyBarBg, new Vector2(
                   VARIABLE_WIDTH
-                  , (int)baseY), null, Color.White, 0,
+                  , baseY), null, Color.White, 0,
                 new Vector2(0, (int)(energyBarBg.Height / 2)), Vector2.One,
                 SpriteEffects.None, 0.2f);
             spriteBatch.Draw(energyBar, new Vector2(
-                  VARIABLE_WIDTH + 4, (int)baseY), null, Color.LightBlue, 0,
+                  VARIABLE_WIDTH + 4, baseY), null, Color.LightBlue, 0,
                 new Vector2(0, (int)(energyBar.Height / 2)), new Vector2((float)DataManagement.GetGameOptionFloat("soundVolume") / 2.0f, 1.0f),
                 SpriteEffects.None, 0.21f);
             spriteBatch.End();

@@ -819,7 +819,7 @@ namespace CircuitGame
             {
                 // charactersData is always positive here, because this branch needs kbInputCount <
                 // numberOfKBs.
-                int charactersData = (int)numberOfKBs - kbInputCount;//the amount of characters to add.
+                int charactersData = numberOfKBs - kbInputCount;//the amount of characters to add.
                 for (int i = 0; i < 4; ++i)
                 {
                     if (!this.playersMenuRising[i] &&

@@ -2170,8 +2170,6 @@ namespace CircuitGame
 
         private float EaseOut(float CurrentTime, float Durration, float StartVelocity, float CurrentVelocity)
         {
-            // t is computed but not used; the result depends only on CurrentTime.
-            float t = CurrentTime / Durration;
             return (-CurrentVelocity * CurrentTime * (CurrentTime - 2) + StartVelocity);
         }
 
@@ -2302,7 +2300,6 @@ namespace CircuitGame
 
                             moveBandStartingVelocity = barrierMoveDirection * easedBandSpeed;
 
-                            Vector2.Distance(screenPosition, moveGoalScreenPosition);
                             // The band ends when the Tom is within 10 pixels of its goal or when
                             // the per-frame step falls to 0.01 pixels or less. In both cases the
                             // normal arrival sequence runs, without snapping to the goal.

@@ -209,7 +209,7 @@ namespace QuabeTo
                             System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(separatedByTab[j], "^x");
                             if (m.Success)
                             {
-                                level.boardDimension.X = (int)j + 1;
+                                level.boardDimension.X = j + 1;
                                 break;
                             }
                         }

@@ -286,7 +286,7 @@ namespace CircuitGame.GameStateData
                     {
                         // Area and level are zero-padded to two digits. Area 2, index 4 gives
                         // "02.05", so the name becomes "<prefix> <area name>: 02.05".
-                        string v = ((int)areaI).ToString().PadLeft(2, '0') + "." + (areLevelI + 1).ToString().PadLeft(2, '0');
+                        string v = areaI.ToString().PadLeft(2, '0') + "." + (areLevelI + 1).ToString().PadLeft(2, '0');
 
                         leaderboardInfoList.Add(new LeaderboardInfo(postFix + " " + nextArea + ": " + v,
                                                                    (UInt32)(areLevelI + 1),

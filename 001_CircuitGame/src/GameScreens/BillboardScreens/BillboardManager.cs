@@ -1659,9 +1659,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 			Billboards billboards = DataManagement.CurrentGameData.StoryDataDict[GlobalSettings.currentCampaignType].Billboards;
 			IBillboardMap bbm = billboards[BillboardList[currentBillboardIndex].area];
 
-			Billboards billboards2 = DataManagement.CurrentGameData.StoryDataDict[GlobalSettings.currentCampaignType].Billboards;
-
-			bbm.States = billboards2[BillboardList[currentBillboardIndex].area].States.SetValue("TransitionVideoShown", true);
+			bbm.States = billboards[BillboardList[currentBillboardIndex].area].States.SetValue("TransitionVideoShown", true);
 
 			stencilVidManager = new StenciledVideoManager(screenManager.Content, videoFileLocation, stencilVideoFileLocation);
 
@@ -1682,9 +1680,7 @@ namespace CircuitGame.GameScreens.BillboardScreens
 			Billboards billboards = DataManagement.CurrentGameData.StoryDataDict[GlobalSettings.currentCampaignType].Billboards;
 			IBillboardMap bbm = billboards[BillboardList[currentBillboardIndex].area];
 
-			Billboards billboards2 = DataManagement.CurrentGameData.StoryDataDict[GlobalSettings.currentCampaignType].Billboards;
-
-			bbm.States = billboards2[BillboardList[currentBillboardIndex].area].States.SetValue("TransitionVideoShown", true);
+			bbm.States = billboards[BillboardList[currentBillboardIndex].area].States.SetValue("TransitionVideoShown", true);
 			vidManager = new VideoManager(ScreenManager.Game.Content, videoFileLocation);
 			vidManager.enablePlayerSkip = true;
 
