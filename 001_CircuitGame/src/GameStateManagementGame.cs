@@ -76,8 +76,8 @@ namespace CircuitGame
         public GameStateManagementGame()
         {
             graphics = new GraphicsDeviceManager(this);
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferredBackBufferWidth = CommonGraphicRoutines.SCREEN_WIDTH;
+            graphics.PreferredBackBufferHeight = CommonGraphicRoutines.SCREEN_HEIGHT;
             graphics.ApplyChanges();
 
 

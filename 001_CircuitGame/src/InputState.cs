@@ -178,7 +178,7 @@ namespace CircuitGame
                 // below shares it by reference.
                 DIManager = new DirectInputManager();
 
-                controllerObjects = new ControllerObject[4];
+                controllerObjects = new ControllerObject[MaxInputs];
                 controllerObjects[0] = new ControllerObject(PlayerIndex.One);
                 controllerObjects[1] = new ControllerObject(PlayerIndex.Two);
                 controllerObjects[2] = new ControllerObject(PlayerIndex.Three);
@@ -211,7 +211,7 @@ namespace CircuitGame
 
             // Reallocated on every reset, so the array a caller held from an earlier reset is not
             // updated.
-            controllerTypesDefault = new ControllerTypeEnum[4];
+            controllerTypesDefault = new ControllerTypeEnum[MaxInputs];
             
 
             // XInput is probed first for every slot. A pad found here wins over any DirectInput
@@ -296,7 +296,7 @@ namespace CircuitGame
             controllerTypesDefault[3] = controllerObjects[3].controllerType;
 
             // A new array marks every slot as not connected, which the first Update then fills in.
-            GamePadWasConnected = new bool[4];
+            GamePadWasConnected = new bool[MaxInputs];
         }
 
         /// <summary>
@@ -1397,7 +1397,7 @@ namespace CircuitGame
             else
             {
                 // Matches the four controller objects built in ResetControllerObjects.
-                int numControllerObjects = 4;
+                int numControllerObjects = MaxInputs;
 
                 for (int i = 0; i < numControllerObjects; i++)
                 {
@@ -1516,7 +1516,7 @@ namespace CircuitGame
             }
             else
             {
-                int numControllerObjects = 4;
+                int numControllerObjects = MaxInputs;
 
                 for (int i = 0; i < numControllerObjects; i++)
                 {

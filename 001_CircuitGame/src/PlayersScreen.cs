@@ -321,8 +321,8 @@ namespace CircuitGame
             this.grayedOutRectangle = new Rectangle(
                 0,
                 0,
-                1280,
-                720);
+                CommonGraphicRoutines.SCREEN_WIDTH,
+                CommonGraphicRoutines.SCREEN_HEIGHT);
         }
 
 

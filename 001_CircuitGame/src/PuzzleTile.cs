@@ -298,13 +298,13 @@ namespace CircuitGame
             setAnimState(PuzzleTileAnimState.normal);
             // These lists are indexed by puzzlePieceIndex, so LGC must have run before this. Index
             // 6 and index 8 in the charged list are the second and third T variants.
-            PuzzleTilePulse = new AnimSprite(PuzzleTilePulseTex[puzzlePieceIndex], 160, 160, 1f);
-            PuzzleTileInitialInfectContainer = new AnimSpriteContainer(PuzzleTileInitialInfectTex[puzzlePieceIndex][0], PuzzleTileInitialInfectTex[puzzlePieceIndex][1], 160, 160, .6f);
+            PuzzleTilePulse = new AnimSprite(PuzzleTilePulseTex[puzzlePieceIndex], TILE_DIM_X, TILE_DIM_Y, 1f);
+            PuzzleTileInitialInfectContainer = new AnimSpriteContainer(PuzzleTileInitialInfectTex[puzzlePieceIndex][0], PuzzleTileInitialInfectTex[puzzlePieceIndex][1], TILE_DIM_X, TILE_DIM_Y, .6f);
             PuzzleTileInitialInfect = PuzzleTileInitialInfectContainer.animSprites[0];
-            PuzzleTileInfected = new AnimSprite(PuzzleTileChargedTex[puzzlePieceIndex], 160, 160);
-            PuzzleTileSource = new AnimSprite(PuzzleTileSourceTex[puzzlePieceIndex], 160, 160);
-            PuzzleTileInfectedT2 = new AnimSprite(PuzzleTileChargedTex[6], 160, 160);
-            PuzzleTileInfectedT3 = new AnimSprite(PuzzleTileChargedTex[8], 160, 160);
+            PuzzleTileInfected = new AnimSprite(PuzzleTileChargedTex[puzzlePieceIndex], TILE_DIM_X, TILE_DIM_Y);
+            PuzzleTileSource = new AnimSprite(PuzzleTileSourceTex[puzzlePieceIndex], TILE_DIM_X, TILE_DIM_Y);
+            PuzzleTileInfectedT2 = new AnimSprite(PuzzleTileChargedTex[6], TILE_DIM_X, TILE_DIM_Y);
+            PuzzleTileInfectedT3 = new AnimSprite(PuzzleTileChargedTex[8], TILE_DIM_X, TILE_DIM_Y);
 
             if (GlobalSettings.wrapAround)
             {
@@ -312,11 +312,11 @@ namespace CircuitGame
                 // first tile that is initialized.
                 if (PuzzleTileInfectedWrap == null)
                 {
-                    PuzzleTileInfectedWrap = new AnimSprite(WrapAroundTileCharged, 160, 160);
+                    PuzzleTileInfectedWrap = new AnimSprite(WrapAroundTileCharged, TILE_DIM_X, TILE_DIM_Y);
                 }
                 if (PuzzleTileInfectedWrapReverse == null)
                 {
-                    PuzzleTileInfectedWrapReverse = new AnimSprite(WrapAroundTileCharged, 160, 160);
+                    PuzzleTileInfectedWrapReverse = new AnimSprite(WrapAroundTileCharged, TILE_DIM_X, TILE_DIM_Y);
                     PuzzleTileInfectedWrapReverse.setReverse(true);
                 }
             }
@@ -473,12 +473,12 @@ namespace CircuitGame
             // elsewhere.
             if (PuzzleTileTex.Count == 0)
             {
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_T/t"), 160, 160));
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_elbow/elbow"), 160, 160));
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_line/line"), 160, 160));
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_culdusac/culdusac"), 160, 160));
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_cross/cross2"), 160, 160));
-                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_elbow/elbow"), 160, 160));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_T/t"), TILE_DIM_X, TILE_DIM_Y));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_elbow/elbow"), TILE_DIM_X, TILE_DIM_Y));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_line/line"), TILE_DIM_X, TILE_DIM_Y));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_culdusac/culdusac"), TILE_DIM_X, TILE_DIM_Y));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/flux_cross/cross2"), TILE_DIM_X, TILE_DIM_Y));
+                PuzzleTileTex.Add(new AnimSprite(BackgroundAssetLoader.GetTexture("board/tile_elbow/elbow"), TILE_DIM_X, TILE_DIM_Y));
 
                 WrapAroundTileCharged = BackgroundAssetLoader.GetTexture("board/flux_wrap/flux_wrap_ss");
                 WrapAroundTile = BackgroundAssetLoader.GetTexture("wraparound_straight_fpo");
@@ -555,13 +555,13 @@ namespace CircuitGame
             }
             if (PuzzleTileSourceCenter == null)
             {
-                PuzzleTileSourceCenter = new AnimSprite(BackgroundAssetLoader.GetTexture("spritesheets/territory_source_yellow"), 160, 160);
+                PuzzleTileSourceCenter = new AnimSprite(BackgroundAssetLoader.GetTexture("spritesheets/territory_source_yellow"), TILE_DIM_X, TILE_DIM_Y);
             }
             if (PuzzleTileInitalizingSource == null)
             {
                 // Frame 15 of the burst sheet is passed as a hidden frame.
                 List<int> hiddenFrames = new List<int>() { 15 };
-                PuzzleTileInitalizingSource = new AnimSprite(BackgroundAssetLoader.GetTexture("board/source_burst_ss"), 160, 160, 1, hiddenFrames);
+                PuzzleTileInitalizingSource = new AnimSprite(BackgroundAssetLoader.GetTexture("board/source_burst_ss"), TILE_DIM_X, TILE_DIM_Y, 1, hiddenFrames);
             }
             if (mysteryTileTexture == null)
             {
@@ -578,7 +578,7 @@ namespace CircuitGame
             }
             if(mysteryAnimation == null)
             {
-                mysteryAnimation = new AnimSpriteMultiple(BackgroundAssetLoader.GetTexture("Board/tile_mystery/encrypt_ss"), 160, 160, 0.0f, null, 20);
+                mysteryAnimation = new AnimSpriteMultiple(BackgroundAssetLoader.GetTexture("Board/tile_mystery/encrypt_ss"), TILE_DIM_X, TILE_DIM_Y, 0.0f, null, 20);
             }
             if (PuzzleTimeKillerTileBurst == null)
             {
@@ -1202,7 +1202,7 @@ namespace CircuitGame
             switch (variant)
             {
                 case PuzzleTileVariant.RedVariant:
-                    animatedTileBackground = new AnimSpriteWithFramePersistance(BackgroundAssetLoader.GetTexture("board/tile_killer/killer_tile_ss"), 160, 160, 0.5f, 0.5f, 0.75f);
+                    animatedTileBackground = new AnimSpriteWithFramePersistance(BackgroundAssetLoader.GetTexture("board/tile_killer/killer_tile_ss"), TILE_DIM_X, TILE_DIM_Y, 0.5f, 0.5f, 0.75f);
                     break;
                 default:
                     animatedTileBackground = null;

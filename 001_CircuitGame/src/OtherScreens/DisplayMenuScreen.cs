@@ -240,8 +240,8 @@ namespace CircuitGame.OtherScreens
                     // The viewport is centred at 1280 x 720 on the display, e.g. on 1920 x 1080 it
                     // starts at (320, 180).
                     Viewport viewport = ScreenManager.graphics.GraphicsDevice.Viewport;
-                    viewport.Width = 1280;
-                    viewport.Height = 720;
+                    viewport.Width = SCREEN_WIDTH;
+                    viewport.Height = SCREEN_HEIGHT;
 
                     viewport.X = ScreenManager.graphics.GraphicsDevice.DisplayMode.Width / 2 - viewport.Width / 2;
                     viewport.Y = ScreenManager.graphics.GraphicsDevice.DisplayMode.Height / 2 - viewport.Height / 2;

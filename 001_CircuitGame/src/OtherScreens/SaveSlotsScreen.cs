@@ -98,7 +98,7 @@ namespace CircuitGame.OtherScreens
 
             slotInfo = StoredData.GetAllSlotInfo();
 
-            for (int count = 0; count < 3; count++)
+            for (int count = 0; count < StoredData.MAX_SLOTS; count++)
             {
                 if (count == 0)
                 {
@@ -237,7 +237,7 @@ namespace CircuitGame.OtherScreens
             ScreenManager.SpriteBatch.DrawString(ScreenManager.menuFont30, "Co-Op", colPos4, Color.White, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0.0f);
 
 
-            for (int count = 0; count < 3; count++)
+            for (int count = 0; count < StoredData.MAX_SLOTS; count++)
             {
                 colPos1.Y = colPos2.Y = colPos3.Y = colPos4.Y = slotRowAPositions[count];
                 ScreenManager.SpriteBatch.DrawString(ScreenManager.menuFont30, slotTitleArray[count], colPos1, highlightedSlotIndex == count ? Color.Blue : Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.0f);

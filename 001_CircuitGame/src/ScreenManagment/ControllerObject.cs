@@ -691,7 +691,7 @@ namespace CircuitGame.ScreenManagment
             #region Member and Class Variables
             public ControllerObject parentControllerObject;
             public float LTSMovementThreshold = TS_MOVETHRESHOLD_DEFAULT;
-            public float RTSMovementThreshold = 0.25f;
+            public float RTSMovementThreshold = TS_MOVETHRESHOLD_DEFAULT;
             public double LTSDelayAfterFirstAnalogInput = 0.5; //The amount of time to wait after the player initially moves the left thumbstick before allowing additional ThumbstickDirectionEvents to fire
             public double LTSDelaySubsequentAnalogInput = 0.1f; //The amount of time to wait after the firing a ThumbstickDirectionEvent before allowing another event to be fired (in instances where the left thumbstick was moved but not returned to its neutral position in between ThumbstickDirectionEvents
 
