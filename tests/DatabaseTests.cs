@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CircuitGame.Tests
 {
-    // These need the database of 001_CircuitGame/Database/misfits.sql running (.ci/run starts it).
+    // These need the database of CircuitGame/Database/misfits.sql running (.ci/run starts it).
     // They are in the game's collection so that the game's own check at start never sees the
     // versions they put in the table.
     [Collection("Game")]
