@@ -11,29 +11,19 @@ using SlimDX;
 namespace CircuitGame
 {
     /// <summary>
-    /// Holds one DirectInputState per joystick, indexed by PlayerIndex, and caches the first
-    /// joystick's POV hat readings each frame.
+    /// Holds one DirectInputState per joystick, indexed by PlayerIndex, and updates each one every
+    /// frame.
     /// </summary>
     public class DirectInputManager
     {
 
-        /// <summary>
-        /// Replaced each Update by the POV array of the first non-null joystick.
-        /// </summary>
-        public int[] povControllers;
         public DirectInputState[] CurrentDirectInputStatesDefault;
         /// <summary>
         /// Stays null until assigned from outside; HasActiveController and Update both treat null
         /// or empty as "no joystick".
         /// </summary>
         public DirectInputState[] CurrentDirectInputStates;
-        
-        public DirectInputManager()
-        {
-            // Four entries so the array can be indexed by any PlayerIndex before the first
-            // Update fills the array.
-            povControllers = new int[4];
-        }
+
         public DirectInputState this[PlayerIndex playerIndex]
         {
             get
@@ -59,21 +49,12 @@ namespace CircuitGame
             if (CurrentDirectInputStates != null && CurrentDirectInputStates.Length > 0)
             {
                 int num = CurrentDirectInputStates.Length;
-                // Only the first non-null state supplies POV data; later joysticks are polled but
-                // their hats are not copied here.
-                bool povSet = false;
+                // Each joystick's state reads its own POV hat, so nothing is copied here.
                 for (int i = 0; i < num; i++)
                 {
                     if (CurrentDirectInputStates[i] != null)
                     {
                         CurrentDirectInputStates[i].Update(gameTime);
-                        if (!povSet)
-                        {
-                            // Read from currentState after that state's Update, so this is the POV
-                            // for the current frame.
-                            povControllers = CurrentDirectInputStates[i].currentState.GetPointOfViewControllers();
-                            povSet = true;
-                        }
                     }
                 }
             }
