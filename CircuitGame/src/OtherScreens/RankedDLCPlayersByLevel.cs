@@ -262,7 +262,6 @@ namespace CircuitGame.OtherScreens
             string LookupKey = GetLookupKey(PlayerName, playerType);
             if (!PlayerLookupDict.ContainsKey(LookupKey))
             {
-                string BestKey = LookupKey;
                 // theres no player, add
                 Player playerObj = null;
 
@@ -271,7 +270,7 @@ namespace CircuitGame.OtherScreens
                 if (playerType == LevelRanking.PlayerTypeEnum.FillerPlayer)
                 {
                     // add as a filler - so we can control the order
-                    playerObj = new Player(Score, BestKey, PlayerName, playerType, ExternalRank);
+                    playerObj = new Player(Score, LookupKey, PlayerName, playerType, ExternalRank);
                 }
                 else
                 {
@@ -279,9 +278,8 @@ namespace CircuitGame.OtherScreens
                 }
 
 
-                // The dictionary key is BestKey, which matches the key used by the existence check
-                // above.
-                PlayerLookupDict.Add(BestKey, playerObj);
+                // Stored under the same key the existence check above used.
+                PlayerLookupDict.Add(LookupKey, playerObj);
                 SortedPlayerList.Add(playerObj);
             }
             else
