@@ -216,10 +216,12 @@ namespace CircuitGame.Tests
                 Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame, 3000), "the level never started");
                 EliminationRoomGame first = (EliminationRoomGame)runner.Top;
 
-                PauseMenuScreen pause = Pause(first);
-                runner.Do(() => pause.MenuEntries.First(e => e.Text == "Restart").OnSelectEntry(PlayerIndex.One));
+                // Player 2 pauses: the level starts again for player 2.
+                PauseMenuScreen pause = Pause(first, PlayerIndex.Two);
+                runner.Do(() => pause.MenuEntries.First(e => e.Text == "Restart").OnSelectEntry(PlayerIndex.Two));
                 Assert.True(runner.RunUntil(() => runner.Top is EliminationRoomGame level && level != first, 3000), "restart started no new level");
                 Assert.DoesNotContain(first, runner.Screens);
+                Assert.Equal(PlayerIndex.Two, runner.Top.ControllingPlayer);
 
                 pause = Pause((EliminationRoomGame)runner.Top);
                 runner.Do(() => pause.MenuEntries.First(e => e.Text == "Quit").OnSelectEntry(PlayerIndex.One));
@@ -292,10 +294,10 @@ namespace CircuitGame.Tests
         }
 
         /// <summary>What P, Start or Escape does in a level.</summary>
-        private PauseMenuScreen Pause(CircuitGame level)
+        private PauseMenuScreen Pause(CircuitGame level, PlayerIndex player = PlayerIndex.One)
         {
             runner.Do(() => typeof(CircuitGame).GetMethod("ShowPauseMenu", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(level, new object[] { (PlayerIndex?)PlayerIndex.One }));
+                .Invoke(level, new object[] { (PlayerIndex?)player }));
             Assert.True(runner.RunUntil(() => runner.Top is PauseMenuScreen, 300));
             return (PauseMenuScreen)runner.Top;
         }

@@ -11,7 +11,7 @@ namespace CircuitGame.Tests
 {
     /// <summary>
     /// Rules the jobs rest on that their own tests don't reach: a fourth player's menu input, the
-    /// death burst's fade and the versus results' shared ranks.
+    /// death burst's fade, the versus results' shared ranks and a chain of sounds.
     /// </summary>
     [Collection("Game")]
     public class PlayRulesTests
@@ -79,6 +79,23 @@ namespace CircuitGame.Tests
                 return ((List<TableEntry>)table.GetValue(results)).Skip(1).Select(e => e.rank).ToArray();
             });
             Assert.Equal(new[] { "1", "1", "3", "3" }, ranks);
+        }
+
+        [Fact]
+        public void ASpiderCrashPlaysItsExplosionOnlyOnceTheCrashSoundHasEnded()
+        {
+            // The chain SearchLine plays when a spider is crashed, under the spider's key.
+            FieldInfo current = typeof(GameAudio).GetField("currentlyPlayingTrack", BindingFlags.NonPublic | BindingFlags.Static);
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
+            runner.Do(() =>
+            {
+                GameAudio.PlayChainedSFXs(new List<SFXtracks> { SFXtracks.DroneCrash, SFXtracks.DroneExplode1 }, 0f, "77");
+                Assert.True(GameAudio.IsKeyedSFXCuePlaying(SFXtracks.DroneCrash, "77"));
+                GameAudio.Update(frame);
+                Assert.Equal(SFXtracks.DroneCrash, current.GetValue(null));
+            });
+            Assert.True(runner.RunUntil(() => { GameAudio.Update(frame); return SFXtracks.DroneExplode1.Equals(current.GetValue(null)); }, 600));
+            runner.Do(() => GameAudio.StopAllSFX());
         }
     }
 }

@@ -254,6 +254,11 @@ namespace CircuitGame.Tests
             for (int i = 0; i < board.barrierIndexHorz + 2; i++)
                 Move(game, one, Direction.Right);
             Assert.Equal(board.barrierIndexHorz, one.BoardPosition.X);
+            // A Block Before barrier stops the step onto the barrier's column, from the one before it.
+            runner.Do(() => board.BoardBarrierStyle = BoardBarrierStyleEnum.BlockBefore);
+            Move(game, one, Direction.Left);
+            Move(game, one, Direction.Right);
+            Assert.Equal(board.barrierIndexHorz - 1, one.BoardPosition.X);
 
             runner.Do(() => CommonScreenLoads.LoadMainMenu(ScreenManager.GetInstance()));
             ToMainMenu();
@@ -268,6 +273,7 @@ namespace CircuitGame.Tests
                 GlobalSettings settings = GlobalSettings.GetInstance();
                 GameMode mode = GlobalSettings.gameMode;
                 TerritoryPresets preset = GlobalSettings.currentPreset;
+                ModeSettings active = settings.localSettings;
                 try
                 {
                     GlobalSettings.gameMode = GameMode.Territory;
@@ -298,11 +304,22 @@ namespace CircuitGame.Tests
                     presetEntry.OnDecrement(PlayerIndex.One);
                     Assert.Equal(TerritoryPresets.Custom, GlobalSettings.currentPreset);
                     Assert.Equal(120, GlobalSettings.roundDurationInSeconds);
+
+                    // A copy of the custom settings put back as the tutorial does on its way out is
+                    // what the game then plays with.
+                    ModeSettings saved = settings.localSettings.Copy();
+                    saved.roundDuration = 90;
+                    settings.localSettings = saved.Copy();
+                    settings.SyncGlobalWithModeSettings(GameSettingsMode.Local);
+                    settings.SaveToCustom(GameSettingsMode.Local);
+                    settings.SetCustomMode(GameSettingsMode.Local);
+                    Assert.Equal(90, GlobalSettings.roundDurationInSeconds);
                 }
                 finally
                 {
                     GlobalSettings.gameMode = mode;
                     GlobalSettings.currentPreset = preset;
+                    settings.localSettings = active;
                 }
             });
         }

@@ -3113,8 +3113,8 @@ namespace CircuitGame
             List<Node> validSafeNodes = new List<Node>();
 
             List<Node> tempList = new List<Node>(safeNodes);
-            // Tries random safe nodes without repeating. If all are occupied the list empties, and
-            // tempList[0] throws.
+            // Tries random safe nodes without repeating. If all are occupied the list empties and
+            // the result is null, as in getClosestSafeSpawnNode.
             for (int i = 0; i < safeNodes.Count; i++)
             {
                 int random = rand.Next() % tempList.Count;
@@ -3124,7 +3124,7 @@ namespace CircuitGame
                 }
                 tempList.RemoveAt(random);
             }
-            return tempList[0];
+            return null;
         }
 
         public Node getClosestSafeSpawnNode(Tom deadWorm, Vector2 impulse, float timeOfSimulation, float impluseScale)

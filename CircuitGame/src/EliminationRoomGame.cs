@@ -1132,14 +1132,15 @@ namespace CircuitGame
                             territoryCountTotal += territoryCount[i];
                         }
                         // In free-for-all, the round ends once every claimable tile is held by
-                        // someone. The leader goes through playerIndexToArrayIndexDict, which
-                        // throws if the leader index is not an active player.
+                        // someone. A leader goes through playerIndexToArrayIndexDict; a tie (-1)
+                        // is passed on as it is, as in ClockFinished.
                         if (territoryCountTotal == numOfTerritoryOrSourceTiles)
                         {
                             RoleDistributor.Instance.SetWormList(worms);
                             GameAudio.StopSFX(SFXtracks.EnergyDanger);
+                            short leader = board.getTerritoryLeader();
                             ScreenManager.AddScreen(new UberClaimScreen(
-                                new ElimResultMenuScreen(playerIndexToArrayIndexDict[(PlayerIndex)board.getTerritoryLeader()],
+                                new ElimResultMenuScreen(leader >= 0 ? playerIndexToArrayIndexDict[(PlayerIndex)leader] : leader,
                                                          board.getTerritoryCount(), board.getTerritoryPlaces(),
                                                          numOfTerritoryOrSourceTiles,this), 
                                                          "Infection Domination"),

@@ -405,10 +405,11 @@ namespace CircuitGame
                     return;
 
                 //
-                // If the last playing song was in the process of ending, then wait...
+                // If the last playing song was in the process of ending, then wait; only the
+                // engine's update moves the cue on from stopping.
                 //
                 if ((currentlevelBGM != null) && (currentlevelBGM.IsStopping))
-                    while (currentlevelBGM.IsStopping) ;
+                    while (currentlevelBGM.IsStopping) engine.Update();
 
 
                 //
@@ -923,7 +924,7 @@ namespace CircuitGame
                             delayingNextChainedSound = !delayingNextChainedSound;
 
                         // Without spacing, every call plays the next track; Update calls again
-                        // once IsSFXPlaying reports the current track finished.
+                        // once the current track, keyed or not, has finished.
                         if ((!enableChainedSoundsSpacing) || (!delayingNextChainedSound))
                         {
                             currentlyPlayingTrack = SFXUnplayedTracks[0];
@@ -1059,7 +1060,8 @@ namespace CircuitGame
                                 PlayNextChainedSFXTrack();
                         }
                         else
-                            if (!IsSFXPlaying(currentlyPlayingTrack))
+                            // A keyed chain plays its cue tracks under the chain's key.
+                            if (!IsSFXPlaying(currentlyPlayingTrack) && !IsKeyedSFXCuePlaying(currentlyPlayingTrack, currentUnplayedTracksKey))
                                 PlayNextChainedSFXTrack();
                 }
                 catch (Exception)

@@ -810,7 +810,8 @@ namespace CircuitGame
         /// </summary>
         public void SyncGlobalWithModeSettings(GameSettingsMode settingsMode)
         {
-            // This overload always reads the Custom preset, whatever currentPreset holds.
+            // This overload always syncs Custom, from the mode's own settings, whatever
+            // currentPreset holds.
             SyncGlobalWithModeSettings(settingsMode, TerritoryPresets.Custom);
         }
 
@@ -828,7 +829,10 @@ namespace CircuitGame
                     break;
             }
 
-            targetModeSettings = TerritoryMode_Presets[mSet];
+            // A named preset is read from its own table; Custom is read from the chosen mode's
+            // settings, where SetCustomMode and the callers put the custom values.
+            if (mSet != TerritoryPresets.Custom)
+                targetModeSettings = TerritoryMode_Presets[mSet];
 
             // These are all of the variables in GlobalSettings.SettingsMode
             roundDurationInSeconds = targetModeSettings.roundDuration;

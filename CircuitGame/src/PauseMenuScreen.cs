@@ -321,9 +321,9 @@ namespace CircuitGame
             GameAudio.undimVoulme();
             // The pause screen exits before loading so it is not left over the new level.
             ExitScreen();
-            // The restart always builds a new EliminationRoomGame for player one, whichever player
+            // The restart builds a new EliminationRoomGame of the same level for the player who
             // paused.
-            LoadingScreen.Load(ScreenManager, true, PlayerIndex.One,  new EliminationRoomGame());
+            LoadingScreen.Load(ScreenManager, true, playerIndex,  new EliminationRoomGame());
             
         }
 

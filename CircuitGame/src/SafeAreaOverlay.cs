@@ -25,10 +25,10 @@ namespace CircuitGame
             dummyTexture = new Texture2D(GraphicsDevice, 1, 1);
             dummyTexture.SetData(new Color[] { Color.White });
 
-            // Alpha is zeroed before premultiplying, so the red edges are drawn additively rather
+            // Alpha is zeroed after premultiplying, so the red edges are drawn additively rather
             // than covering the screen.
-            translucentRed.A = 0;
             translucentRed = CommonGraphicRoutines.PreMultiplyAlpha(translucentRed);
+            translucentRed.A = 0;
         }
         public override void Draw(GameTime gameTime)
         {

@@ -1065,10 +1065,11 @@ namespace CircuitGame
                 moveTimeGrinding = moveTime * GlobalSettings.defaultGrindingSlowdownPercentPuzzle;
             }
 
+            // The scale starts again from its default, so repeated calls, Reset(false) among them,
+            // don't compound it.
+            segmentScale = .6f;
             if( IsBoardCreature )
             {
-                // segmentScale multiplies its current value, so each call to setInitialState,
-                // including Reset(false), makes the Tom smaller or larger again.
                 segmentScale *= board.relativeScale;
                 screenPosition = board.getNode( startPosition ).screenPositionC;
             }
@@ -1279,12 +1280,10 @@ namespace CircuitGame
 
             Vector2 newPosition = Vector2.Zero;
             Node currentNode = board.getNode( BoardPosition );
-            // newPosition is still Vector2.Zero here, so this looks up the node at the board
-            // origin, not the destination node. Every later test of nextNode uses that node.
-            Node nextNode = board.getNode( newPosition );
             Edge currentEdge = null;
 
             newPosition = currentNode.getNextNodePosition( addVec );
+            Node nextNode = board.isLegalPosition( newPosition ) ? board.getNode( newPosition ) : null;
 
             // getNextNodePosition returns the current position when there is no neighbor in that
             // direction, and then the move is refused without any side effects.

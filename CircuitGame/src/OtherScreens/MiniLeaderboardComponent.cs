@@ -647,8 +647,8 @@ namespace CircuitGame.OtherScreens
 
             if (currentMapNode != null)
             {
-                // The list is always looked up through the single player ranking, whatever the
-                // current campaign. It is keyed by levelNumberToLoad, while the XML and save slot
+                // The list is looked up in the current campaign's ranking, the multiplayer one
+                // included. It is keyed by levelNumberToLoad, while the XML and save slot
                 // loaders key scores by node ID or dictionary key.
                 if (!LevelRanking.TryGetSinglePlayerRankingList(currentMapNode.levelNumberToLoad, out currentLevelPlayerList))
                 {

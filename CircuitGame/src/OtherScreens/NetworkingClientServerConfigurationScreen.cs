@@ -2749,11 +2749,37 @@ namespace CircuitGame.OtherScreens
 			}
 		}
 
+		/// <summary>
+		/// Lets the formatter build only the types that message payloads carry: this screen's
+		/// message structs, Vector2, Color, enums, primitives, and lists and arrays of them. Any other
+		/// type in the bytes stops the read.
+		/// </summary>
+		private sealed class PayloadBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, false);
+				if (type == null || !IsPayloadType(type))
+					throw new System.Runtime.Serialization.SerializationException("Not a message payload type: " + typeName);
+				return type;
+			}
+
+			private static bool IsPayloadType(Type type)
+			{
+				if (type.IsArray)
+					return IsPayloadType(type.GetElementType());
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+					return IsPayloadType(type.GetGenericArguments()[0]);
+				return type.IsPrimitive || type.IsEnum || type == typeof(Vector2) || type == typeof(Color) || (type.IsValueType && type.DeclaringType == typeof(NetworkingClientServerConfigurationScreen));
+			}
+		}
+
 		public static object DeSerializeToObject(byte[] data)
 		{
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new PayloadBinder();
 				MemoryStream stream = new MemoryStream();
 				stream.Write(data, 0, data.Length);
 				stream.Position = 0;
